@@ -2,12 +2,10 @@ using System;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using System.Threading;
-using Unity.Models;
 using Unity.SocketCommunicator;
 using Unity.Classes;
 using Unity.Config;
 using Unity_Common_Lib;
-using Unity.QueryObjects;
 using System.Management;
 using System.Security.Principal;
 using System.Diagnostics;
@@ -263,7 +261,12 @@ namespace Unity
         // method for starting watchdog
         public static void EnableWatchdog()
         {
-
+            string watchdogPath = RootPath + "bin" + System.IO.Path.DirectorySeparatorChar + _watchdogProcessName + ".exe";
+            if (System.IO.File.Exists(watchdogPath) && Process.GetProcessesByName(_watchdogProcessName).Length == 0)
+            {
+                watchdogProcess = Process.Start(watchdogPath);
+                LogMainThread.WriteToFile("Watchdog Process started!");
+            }
         }
 
         // method for disabling watchdog

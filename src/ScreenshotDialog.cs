@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Unity.Classes;
 using Unity.Config;
-using Unity.Properties;
 
 namespace Unity {
     public partial class ScreenshotDialog : Form {

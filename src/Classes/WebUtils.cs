@@ -12,14 +12,11 @@ using System.Management;
 using System.Net.Sockets;
 using System.Threading;
 using Unity_Common_Lib;
-using Unity.Interfaces;
-using Unity.Exceptions;
 using Unity.Classes;
 using Unity.Config;
 using Newtonsoft.Json;
 using Unity.Classes.Components;
 using Unity.Commands;
-using Unity.Server.Exceptions;
 
 /*WebUtils is a static object which contains functions to manipulate HTTP connections and include 
  * multipart file upload functionality.

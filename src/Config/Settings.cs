@@ -752,7 +752,7 @@ namespace Unity.Config
             {
                 var postVars = new NameValueCollection();
                 postVars.Add("unitID", Convert.ToString(Unit.getUnitIDFromServer(Program.Controller.Unit.macFilter.mac)));
-                string url = WebUtils.buildApiURL(Settings.unitInfoURL);
+                Uri url = WebUtils.buildApiURL(Settings.unitInfoURL);
                 res = WebUtils.postForResponse(url, postVars, false);
             }
             catch (Exception e)
