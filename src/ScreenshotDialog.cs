@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Unity.Classes;
+using Unity_Common_Lib;
 using Unity.Config;
 
 namespace Unity {

@@ -122,7 +122,7 @@ namespace Unity
             CommandManager.ExecuteCommand(command, (success, result, type) =>
             {
                 Log(result ?? "", success ? type : LOG_TYPE.ERROR);
-                Message reply = SocketManager.CreateMessage(from, "UNIT_COMMAND_RESULT", false);
+                Unity_Common_Lib.Message reply = SocketManager.CreateMessage(from, "UNIT_COMMAND_RESULT", false);
                 reply.AddStringPayload(result ?? "");
                 SocketManager.SyncSendMessage(reply);
             });

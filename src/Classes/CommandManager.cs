@@ -159,6 +159,7 @@ namespace Unity.Classes
                     ExitApplication();
                     break;
                 case ServiceRequest.RESTART:
+                    Program.Controller.Dispose(true);
                     Process.Start(Application.ExecutablePath, string.Join(" ", Environment.GetCommandLineArgs().Skip(1)));
                     ExitApplication();
                     break;

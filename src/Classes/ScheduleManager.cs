@@ -31,10 +31,10 @@ namespace Unity.Classes
             if (success)
             {
                 // Start the scheduler
+                this.running = true;
                 this.scheduleManagerThread = new Thread(thread_manageSchedules);
                 this.scheduleManagerThread.Name = "Schedule Manager";
                 this.scheduleManagerThread.Start();
-                this.running = true;
             }
             else
             {

@@ -95,58 +95,13 @@ namespace Unity.Classes
 
         #endregion
 
-        #region Get Unit ID
-
-        /// <summary>
-        /// Returns the id of the first entry marked active in the server's JSON array. It returns 0
-        /// if there is no such entry or the request or parse fails, and the caller then tries again
-        /// later.
-        /// </summary>
-        private int getUnitIDFromServer(string MAC)
-        {
-            int unitID = 0;
-            try
-            {
-                Program.Controller.Log("Get Unit ID from the Server");
-
-                // Set up POST request
-                var postvars = new NameValueCollection();
-                postvars.Add("q", "UNIT_DATA");
-                postvars.Add("mac", MAC);
-                String result = WebUtils.postForResponse(WebUtils.buildApiURL(Settings.databaseURL), postvars);
-
-                // de-serialise the response
-                dynamic json = JArray.Parse(result);
-
-                // Should land up with a single result
-                foreach (var item in json)
-                {
-                    if (item.active == 1)
-                    {
-                        unitID = item.id;
-                        break;
-                    }
-                }
-
-
-            }
-            catch (Exception ex)
-            {
-                UnityController.ExceptionToConsole(ex);
-            }
-
-            return unitID;
-        }
-
-        #endregion
-
         private void update(Object param)
         {
             if (_unitID == 0)
             {
                 // The id is only needed for uploads, so a failure here does not stop local
                 // logging.
-                _unitID = getUnitIDFromServer(Program.Controller.Unit.macFilter.mac);
+                _unitID = Unit.getUnitIDFromServer(Program.Controller.Unit.macFilter.mac);
             }
             ProcessLogFile();
             ProcessWriteFiles();
@@ -486,7 +441,7 @@ namespace Unity.Classes
                     }
                     else
                     {
-                        _unitID = getUnitIDFromServer( Program.Controller.Unit.macFilter.mac );
+                        _unitID = Unit.getUnitIDFromServer( Program.Controller.Unit.macFilter.mac );
                         // With no id, nothing is posted this time. The id fetched here is used on
                         // the next attempt.
                         uploadCounter = -1;

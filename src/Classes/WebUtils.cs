@@ -281,7 +281,7 @@ namespace Unity.Classes
             {
                 using (var client = new WebClient())
                 {
-                    using (var stream = client.OpenRead("http://www.google.com"))
+                    using (var stream = client.OpenRead(Settings.internetCheckURL))
                     {
                         return true;
                     }//using
@@ -499,7 +499,7 @@ namespace Unity.Classes
                 }//if
 
                 //default path - if destinationDirectory is not produced
-                String defaultPath = Command_DownloadFile.DOWNLOAD_STORE_PATH + @"\" + Path.GetFileName(remotePath);
+                String defaultPath = Command_DownloadFile.DOWNLOAD_STORE_PATH + Path.DirectorySeparatorChar + Path.GetFileName(remotePath);
 
                 if (destinationDirectory != "")
                 {

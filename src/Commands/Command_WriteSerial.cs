@@ -41,7 +41,7 @@ namespace Unity.Commands
 
                     if (args.Length > 1 && args[1] == "2" && !args[0].Equals("00\"") && !args[0].Equals("00!"))
                     {
-                        byte[] b = ComController.HexToByte(message);
+                        byte[] b = ComController.HexToByte(args[0]);
                         port.Write(b, 0, b.Length);
                     }
                     else

@@ -298,6 +298,24 @@ namespace Unity.Config
                                     Settings.Defaults["webServerAPI"] = Settings.webServerAPI;
                                 }
 
+                                if (data["webServerRoot2"] != null)
+                                {
+                                    Settings.webServerRoot2 = (String)data["webServerRoot2"];
+                                    Settings.Defaults["webServerRoot2"] = Settings.webServerRoot2;
+                                }
+
+                                if (data["webServerAPI2"] != null)
+                                {
+                                    Settings.webServerAPI2 = (String)data["webServerAPI2"];
+                                    Settings.Defaults["webServerAPI2"] = Settings.webServerAPI2;
+                                }
+
+                                if (data["internetCheckURL"] != null)
+                                {
+                                    Settings.internetCheckURL = (String)data["internetCheckURL"];
+                                    Settings.Defaults["internetCheckURL"] = Settings.internetCheckURL;
+                                }
+
                                 if (data["pluginPath"] != null)
                                 {
                                     Settings.pluginPath = (String)data["pluginPath"];

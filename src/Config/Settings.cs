@@ -150,6 +150,12 @@ namespace Unity.Config
             set { SetValue("webServerAPI", value); }
         }
 
+        public static string internetCheckURL
+        {
+            get { return GetValue<string>("internetCheckURL"); }
+            set { SetValue("internetCheckURL", value); }
+        }
+
         public static string webServerRoot2
         {
             get { return GetValue<string>("webServerRoot2"); }
@@ -434,6 +440,7 @@ namespace Unity.Config
             {"webServerAPI", "standalone/sharp/"},
             {"webServerRoot2", "http://www.api.signage-monitor.example/"},
             {"webServerAPI2", "standalone/sharp/"},
+            {"internetCheckURL", "http://www.google.com"},
 
             {"apiPath", apiPath},
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using System.Globalization;
 using Unity.Classes;
+using Unity_Common_Lib;
 using System.Linq;
 
 namespace Unity.Data

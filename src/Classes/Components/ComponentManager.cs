@@ -1,0 +1,12 @@
+using Unity.Config;
+
+namespace Unity.Classes.Components
+{
+    static class ComponentManager
+    {
+        public static string webServerRoot
+        {
+            get { return Settings.webServerRoot; }
+        }
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using System.Drawing;
+using System.IO;
+using Microsoft.Win32;
+using Unity.Classes;
+using Unity.Extension;
+using Unity_Common_Lib;
+using Xunit;
+
+namespace Unity.Tests
+{
+    [Collection("Controller")]
+    public class UnitTests
+    {
+        private readonly ControllerFixture fixture;
+
+        public UnitTests(ControllerFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void EmptyContentCommand_EmptiesFolderAndKeepsIt()
+        {
+            DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "to-empty"));
+            File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "a");
+            Directory.CreateDirectory(Path.Combine(dir.FullName, "sub", "deeper"));
+            File.WriteAllText(Path.Combine(dir.FullName, "sub", "deeper", "b.txt"), "b");
+
+            LOG_TYPE type;
+            string result = fixture.Run("empty_content " + dir.FullName, out type);
+
+            Assert.StartsWith("1", result);
+            Assert.True(dir.Exists);
+            Assert.Empty(dir.GetFileSystemInfos());
+        }
+
+        [Fact]
+        public void EmptyAll_MissingFolder_Fails()
+        {
+            Assert.False(new DirectoryInfo(Path.Combine(fixture.WorkDir, "no-such-folder")).EmptyAll());
+        }
+
+        [Fact]
+        public void RegistryCommands_WriteReadDelete_RoundTrip()
+        {
+            string key = @"SOFTWARE\UnityTests\" + Guid.NewGuid().ToString("N");
+            LOG_TYPE type;
+
+            fixture.Run("write_reg " + key + " hello", out type);
+            Assert.Equal(LOG_TYPE.SUCCESS, type);
+            Assert.Equal("hello", fixture.Run("read_reg " + key, out type));
+            Assert.Equal(LOG_TYPE.INFO, type);
+
+            fixture.Run("del_reg " + key, out type);
+            Assert.Equal(LOG_TYPE.SUCCESS, type);
+            fixture.Run("read_reg " + key, out type);
+            Assert.Equal(LOG_TYPE.ERROR, type);
+            fixture.Run("del_reg " + key, out type);
+            Assert.Equal(LOG_TYPE.ERROR, type);
+        }
+
+        [Theory]
+        [InlineData(RegistryUtils.REG_TYPE.REG_TYPE_DWORD, 42)]
+        [InlineData(RegistryUtils.REG_TYPE.REG_TYPE_SZ, "42")]
+        public void Registry_IntValue_ReadBackAsAskedType(RegistryUtils.REG_TYPE asType, object expected)
+        {
+            string key = @"SOFTWARE\UnityTests\" + Guid.NewGuid().ToString("N");
+            RegistryUtils registry = new RegistryUtils();
+            try
+            {
+                Assert.True(registry.Write(key, 42, "count"));
+                Assert.Equal(expected, registry.Read(key, "count", asType));
+                Assert.Equal("42", RegistryUtils.ReadSZ("count", key + @"\"));
+                Assert.Null(registry.Read(key, "absent", asType));
+            }
+            finally
+            {
+                registry.DeleteKey(key);
+            }
+        }
+
+        [Fact]
+        public void InstalledProgram_FoundByDisplayNameInUninstallKey()
+        {
+            string id = Guid.NewGuid().ToString("N");
+            string entry = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\UnityTest" + id;
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(entry))
+            {
+                key.SetValue("DisplayName", "Test Player " + id);
+                key.SetValue("DisplayVersion", "1.2.3");
+            }
+            try
+            {
+                Assert.Equal("1.2.3", Common.GetValueInstalledProgramFromRegistry(RegistryView.Registry32, "test player " + id, "DisplayVersion"));
+                Assert.Equal("", Common.GetValueInstalledProgramFromRegistry(RegistryView.Registry32, "test player " + id, "Publisher"));
+                Assert.Equal("", Common.GetValueInstalledProgramFromRegistry(RegistryView.Registry64, Guid.NewGuid().ToString("N"), "DisplayVersion"));
+                Assert.True(GlobalDeclaration.IsApplicationInstalled(id.ToUpperInvariant()));
+                Assert.False(GlobalDeclaration.IsApplicationInstalled(Guid.NewGuid().ToString("N")));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(entry);
+            }
+        }
+
+        [Fact]
+        public void FullScreenshot_CoversAllScreens()
+        {
+            using (Bitmap screenshot = Unit.takeFullScreenshot())
+            {
+                Assert.NotNull(screenshot);
+                Assert.Equal(fixture.Controller.Unit.ScreenBounds.Size, screenshot.Size);
+            }
+        }
+
+        [Fact]
+        public void ImageColourCount_CountsDistinctColours()
+        {
+            using (Bitmap image = new Bitmap(20, 10))
+            {
+                using (Graphics graphics = Graphics.FromImage(image))
+                {
+                    graphics.Clear(Color.Red);
+                }
+                Assert.Equal(1, Unit.getImageColourCount(image));
+
+                image.SetPixel(0, 0, Color.Blue);
+                image.SetPixel(19, 9, Color.Green);
+                image.SetPixel(5, 5, Color.Blue);
+                Assert.Equal(3, Unit.getImageColourCount(image));
+            }
+        }
+
+        [Fact]
+        public void Mac_IsAdapterAddressUnlessActiveMACSet()
+        {
+            MacFilter filter = new MacFilter();
+            string adapterMac = filter.mac;
+            Assert.NotEqual("", adapterMac);
+
+            filter.activeMAC = "AABBCCDDEEFF";
+            Assert.Equal("AABBCCDDEEFF", filter.mac);
+
+            filter.activeMAC = "";
+            Assert.Equal(adapterMac, filter.mac);
+        }
+    }
+}
