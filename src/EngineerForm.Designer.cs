@@ -66,7 +66,7 @@ namespace Unity {
             this.grpUnit.Location = new System.Drawing.Point(12, 12);
             this.grpUnit.Name = "grpUnit";
             this.grpUnit.Size = new System.Drawing.Size(464, 124);
-            this.grpUnit.TabIndex = 0;
+            this.grpUnit.TabIndex = 1;
             this.grpUnit.TabStop = false;
             this.grpUnit.Text = "Unit";
             // 
@@ -172,7 +172,7 @@ namespace Unity {
             this.grpStatus.Location = new System.Drawing.Point(488, 12);
             this.grpStatus.Name = "grpStatus";
             this.grpStatus.Size = new System.Drawing.Size(284, 84);
-            this.grpStatus.TabIndex = 1;
+            this.grpStatus.TabIndex = 2;
             this.grpStatus.TabStop = false;
             this.grpStatus.Text = "Status";
             // 
@@ -233,7 +233,7 @@ namespace Unity {
             this.btnScreenshot.Location = new System.Drawing.Point(488, 104);
             this.btnScreenshot.Name = "btnScreenshot";
             this.btnScreenshot.Size = new System.Drawing.Size(140, 32);
-            this.btnScreenshot.TabIndex = 2;
+            this.btnScreenshot.TabIndex = 3;
             this.btnScreenshot.Text = "Latest Screenshot...";
             this.btnScreenshot.UseVisualStyleBackColor = true;
             this.btnScreenshot.Click += new System.EventHandler(this.btnScreenshot_Click);
@@ -244,7 +244,7 @@ namespace Unity {
             this.btnAlerts.Location = new System.Drawing.Point(632, 104);
             this.btnAlerts.Name = "btnAlerts";
             this.btnAlerts.Size = new System.Drawing.Size(140, 32);
-            this.btnAlerts.TabIndex = 3;
+            this.btnAlerts.TabIndex = 4;
             this.btnAlerts.Text = "Alerts...";
             this.btnAlerts.UseVisualStyleBackColor = true;
             this.btnAlerts.Click += new System.EventHandler(this.btnAlerts_Click);
@@ -254,12 +254,13 @@ namespace Unity {
             this.lstLog.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
+            this.lstLog.Font = new System.Drawing.Font("Courier New", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.lstLog.HorizontalScrollbar = true;
             this.lstLog.IntegralHeight = false;
             this.lstLog.Location = new System.Drawing.Point(12, 144);
             this.lstLog.Name = "lstLog";
             this.lstLog.Size = new System.Drawing.Size(760, 376);
-            this.lstLog.TabIndex = 4;
+            this.lstLog.TabIndex = 5;
             // 
             // txtCommand
             // 
@@ -268,7 +269,7 @@ namespace Unity {
             this.txtCommand.Location = new System.Drawing.Point(12, 528);
             this.txtCommand.Name = "txtCommand";
             this.txtCommand.Size = new System.Drawing.Size(760, 20);
-            this.txtCommand.TabIndex = 5;
+            this.txtCommand.TabIndex = 0;
             this.txtCommand.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtCommand_KeyDown);
             // 
             // EngineerForm

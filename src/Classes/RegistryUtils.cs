@@ -7,7 +7,7 @@ namespace Unity.Classes
     /// <summary>
     /// Values under HKEY_LOCAL_MACHINE; every key is a path below it, e.g. @"SOFTWARE\Vendor\App".
     /// </summary>
-    class RegistryUtils
+    public class RegistryUtils
     {
         public enum REG_TYPE
         {

@@ -13,7 +13,7 @@ namespace Unity.Data
     /// </summary>
     public class ScreenshotArchive
     {
-        private static string archiveFolder = @"data\screenshotArchive\";
+        private static string archiveFolder = "data" + Path.DirectorySeparatorChar + "screenshotArchive" + Path.DirectorySeparatorChar;
         public static string archiveRootFolder = Program.RootPath + archiveFolder;
 
         public static void ArchiveScreenshot(Bitmap screenshot, string screenshotLocation)

@@ -53,6 +53,7 @@ namespace Unity.Tests
 
             JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(RepoRoot, "stubs", "settings.json")));
             settings["webServerRoot"] = "http://127.0.0.1:" + WebPort + "/";
+            settings["webServerRoot2"] = "http://127.0.0.1:" + WebPort + "/";
             settings["commandServerHost"] = "127.0.0.1";
             settings["commandServerPort"] = CentralPort;
             settings["internetCheckURL"] = "http://127.0.0.1:" + WebPort + "/";

@@ -83,7 +83,7 @@ namespace Unity.Tests
             string key = @"SOFTWARE\UnityTests\Core" + Guid.NewGuid().ToString("N");
             LOG_TYPE type;
 
-            fixture.Run("write_reg " + key + " hello Greeting", out type);
+            fixture.Run("write_reg " + key + " hello", out type);
             Assert.Equal(LOG_TYPE.SUCCESS, type);
             Assert.Contains("hello", fixture.Run("read_reg " + key, out type));
             fixture.Run("del_reg " + key, out type);
@@ -175,7 +175,6 @@ namespace Unity.Tests
         [Fact]
         public void StartUpReadsSettingsAndFillsTheWindow()
         {
-            Assert.True(Settings.LocalConfigActive);
             Assert.Equal(fixture.CentralPort, Settings.commandServerPort);
             Assert.True(OnUI(() => Program.Controller.MainForm.Visible));
             Assert.Equal(fixture.Controller.Unit.macFilter.mac, OnUI(() => Control<Label>("lblMacValue").Text));

@@ -217,6 +217,10 @@ namespace Unity.Tests
             RGBForm form = RGBForms()[0];
             Assert.Equal(Color.FromArgb(255, 0, 0), OnUI(() => form.BackColor));
             System.Threading.Thread.Sleep(1200);
+            using (Bitmap screen = Unity.Classes.Unit.takeFullScreenshot())
+            {
+                Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), screen.GetPixel(screen.Width - 1, screen.Height - 1).ToArgb());
+            }
             Assert.Equal(Color.FromArgb(255, 0, 0), OnUI(() => form.BackColor));
             Assert.True(ControllerFixture.WaitUntil(() => RGBForms().Count == 0, 5));
 

@@ -20,6 +20,23 @@ namespace Unity.Tests
         }
 
         [Fact]
+        public void UnitInfo_FilledFromServerForItsMac()
+        {
+            Unit unit = fixture.Controller.Unit;
+            unit.unitId = 0;
+            unit.location = "";
+            unit.getInfoFromServer();
+
+            Assert.Equal(12, unit.unitId);
+            Assert.Equal("London, Reception", unit.location);
+            Assert.Equal("Samsung", unit.displayManufacturer);
+            Assert.Equal(12, Unit.getUnitIDFromServer(unit.macFilter.mac));
+            Assert.Equal(0, Unit.getUnitIDFromServer("0000000000AA"));
+            Assert.Equal("UK", Unit.getLocationGroupCode());
+            Assert.Equal(0, Unit.UnitCentraStageSwitchToDefault());
+        }
+
+        [Fact]
         public void EmptyContentCommand_EmptiesFolderAndKeepsIt()
         {
             DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "to-empty"));
