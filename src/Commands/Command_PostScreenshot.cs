@@ -35,7 +35,8 @@ namespace Unity.Commands {
 
                 Program.Controller.Log("Screenshot Selected: " + scPath, LOG_TYPE.INFO);
 
-                using (Bitmap bmp1 = new Bitmap(new FileStream(scPath, FileMode.Open))) {
+                using (FileStream scStream = new FileStream(scPath, FileMode.Open))
+                using (Bitmap bmp1 = new Bitmap(scStream)) {
                     using (Image image = IOUtils.ScaleImage(bmp1, 640, 480)) {
                         IOUtils.changeQuality(resizedScreen, image, 70);
                     }

@@ -51,14 +51,7 @@ namespace Unity.Tests
             WaitForPort(WebPort);
             WaitForPort(CentralPort);
 
-            JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(RepoRoot, "stubs", "settings.json")));
-            settings["webServerRoot"] = "http://127.0.0.1:" + WebPort + "/";
-            settings["webServerRoot2"] = "http://127.0.0.1:" + WebPort + "/";
-            settings["commandServerHost"] = "127.0.0.1";
-            settings["commandServerPort"] = CentralPort;
-            settings["internetCheckURL"] = "http://127.0.0.1:" + WebPort + "/";
-            settings["stealthStart"] = false;
-            File.WriteAllText(SettingsFile, settings.ToString());
+            WriteSettings(WorkDir, CentralPort);
 
             ManualResetEvent loaded = new ManualResetEvent(false);
             uiThread = new Thread(() =>
@@ -77,6 +70,22 @@ namespace Unity.Tests
             {
                 throw new TimeoutException("The main form did not load");
             }
+        }
+
+        /// <summary>
+        /// Writes stubs/settings.json into the folder's settings.json, pointed at this fixture's
+        /// web API stand-in and at the given Central port.
+        /// </summary>
+        public void WriteSettings(string dir, int centralPort)
+        {
+            JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(RepoRoot, "stubs", "settings.json")));
+            settings["webServerRoot"] = "http://127.0.0.1:" + WebPort + "/";
+            settings["webServerRoot2"] = "http://127.0.0.1:" + WebPort + "/";
+            settings["commandServerHost"] = "127.0.0.1";
+            settings["commandServerPort"] = centralPort;
+            settings["internetCheckURL"] = "http://127.0.0.1:" + WebPort + "/";
+            settings["stealthStart"] = false;
+            File.WriteAllText(Path.Combine(dir, "C:", "TELVEFEN", "Unity", "conf", "settings.json"), settings.ToString());
         }
 
         /// <summary>

@@ -214,8 +214,7 @@ namespace Unity.Tests
             int centralPort = ControllerFixture.FreePort();
             LineSink central = new LineSink();
             Process centralProcess = fixture.StartStub("central/central.py", centralPort.ToString(), central);
-            File.WriteAllText(Path.Combine(workDir, ControllerFixture.SettingsFile),
-                File.ReadAllText(ControllerFixture.SettingsFile).Replace(fixture.CentralPort.ToString(), centralPort.ToString()));
+            fixture.WriteSettings(workDir, centralPort);
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" nowd")
             {
                 UseShellExecute = false,

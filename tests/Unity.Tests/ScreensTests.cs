@@ -27,8 +27,6 @@ namespace Unity.Tests
         public ScreensTests(ControllerFixture fixture)
         {
             this.fixture = fixture;
-            // Screenshots go to the second root.
-            Set("webServerRoot2", "http://127.0.0.1:" + fixture.WebPort + "/");
             Set("customScreenshot", false);
             Set("colourThreshold", 0);
         }
@@ -120,16 +118,20 @@ namespace Unity.Tests
         }
 
         [Fact]
-        public void ScreenshotTrue_AlsoPostsIt()
+        public void ScreenshotTrue_AlsoPostsIt_EachTime()
         {
-            string[] before = Posted();
-
             LOG_TYPE type;
-            string result = fixture.Run("screenshot true", out type);
+            // As the controller's timer does: a second run replaces and posts the file the first posted.
+            for (int run = 0; run < 2; run++)
+            {
+                string[] before = Posted();
 
-            Assert.Equal(LOG_TYPE.SUCCESS, type);
-            Assert.Contains("Screenshot POSTed", result);
-            Assert.True(Uploaded(before, uploaded => uploaded.Width <= 640 && uploaded.Height <= 480));
+                string result = fixture.Run("screenshot true", out type);
+
+                Assert.Equal(LOG_TYPE.SUCCESS, type);
+                Assert.Contains("Screenshot POSTed", result);
+                Assert.True(Uploaded(before, uploaded => uploaded.Width <= 640 && uploaded.Height <= 480));
+            }
         }
 
         [Fact]
