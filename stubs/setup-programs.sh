@@ -6,7 +6,7 @@
 #                                                                        units.json, and Default)
 #   stubs/webapi/files/splashtop/SplashtopStreamer.exe                 (the address in splashtop.json)
 #   /opt/broadsign/suite/bsp/share/bsp/display_unit_external_id.txt     (the player's name, if absent)
-#   <run folder>/C:\Program Files\BroadSign\bsp\bin\trigger.exe        (what File.Exists sees) and
+#   <run folder>/C:\Program Files\BroadSign\bsp\bin\trigger.exe        (what File.Exists sees, a link)
 #   <run folder>/C:/Program Files/BroadSign/bsp/bin/trigger.exe         (what Process.Start runs: Mono
 #                                                                        turns its backslashes round)
 # Usage: setup-programs.sh [run folder, default run/ at the top of the repository]
@@ -21,7 +21,6 @@ bin=/opt/TELVEFEN/Unity/bin
 mkdir -p "$out" "$bin"
 cc -O2 -o "$out/idle" "$src/idle.c"
 mcs -nologo -out:"$out/UnityBootstrap.exe" "$src/UnityBootstrap.cs"
-mcs -nologo -out:"$out/centrastage.exe" "$src/CentraStageInstaller.cs"
 mcs -nologo -out:"$out/SplashtopStreamer.exe" -resource:"$out/idle",SRServer "$src/SplashtopInstaller.cs"
 
 cp "$out/UnityBootstrap.exe" "$bin/UnityBootstrap.exe"
@@ -30,7 +29,8 @@ cp "$out/UnityBootstrap.exe" "$bin/UnityBootstrap.exe"
 
 for group in Default $(python3 -c 'import json,sys; print(" ".join(sorted({u.get("locationGroupCode") or "Default" for u in json.load(open(sys.argv[1])).values()})))' "$root/stubs/webapi/data/units.json"); do
     mkdir -p "$files/centrastage/$group"
-    cp "$out/centrastage.exe" "$files/centrastage/$group/centrastage.exe"
+    echo "partial class CentraStageInstaller { const string Site = \"$group\"; }" > "$out/Site.cs"
+    mcs -nologo -out:"$files/centrastage/$group/centrastage.exe" "$src/CentraStageInstaller.cs" "$out/Site.cs"
 done
 mkdir -p "$files/splashtop"
 cp "$out/SplashtopStreamer.exe" "$files/splashtop/SplashtopStreamer.exe"
@@ -39,7 +39,4 @@ name=/opt/broadsign/suite/bsp/share/bsp/display_unit_external_id.txt
 mkdir -p "$(dirname "$name")"
 [ -f "$name" ] || echo "SIGN-LDN-01" > "$name"
 
-mkdir -p "$run/C:/Program Files/BroadSign/bsp/bin"
-cp "$root/stubs/broadsign/trigger.py" "$run/C:/Program Files/BroadSign/bsp/bin/trigger.exe"
-cp "$root/stubs/broadsign/trigger.py" "$run/C:\\Program Files\\BroadSign\\bsp\\bin\\trigger.exe"
-chmod +x "$run/C:/Program Files/BroadSign/bsp/bin/trigger.exe"
+bash "$root/stubs/broadsign/place-trigger.sh" "$run"

@@ -135,7 +135,6 @@ namespace Unity.Extension
             foreach (Process process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(SplashtopServerEXE)))
             {
                 process.Kill();
-                process.WaitForExit();
             }
 
             Process.Start(new ProcessStartInfo(serverPath) { UseShellExecute = false });

@@ -21,10 +21,10 @@ class SplashtopInstaller
 
     static void StopServer()
     {
+        // Not waited for: a killed server that is no child of ours stays a zombie until reaped.
         foreach (Process p in Process.GetProcessesByName(ServerName))
         {
             p.Kill();
-            p.WaitForExit();
         }
     }
 
@@ -41,6 +41,8 @@ class SplashtopInstaller
 
         Directory.CreateDirectory(InstallDir);
         string server = InstallDir + ServerName + ".exe";
+        // Unlinked first, so a server still ending does not keep the file busy.
+        File.Delete(server);
         using (Stream res = Assembly.GetExecutingAssembly().GetManifestResourceStream(ServerName))
         using (FileStream file = File.Create(server))
         {

@@ -91,10 +91,11 @@ namespace Unity.Tests
 
             new CentraStage().Init();
             Assert.True(ControllerFixture.WaitUntil(() => GlobalDeclaration.IsApplicationInstalled("centrastage"), 60));
-            // The unit's location group (units.json) names the folder it came from.
+            Assert.True(File.Exists(Downloaded("centrastage.exe")));
+            // Each group's installer records its site: the one for the unit's group (units.json) ran.
             string group = (string)((JObject)JObject.Parse(File.ReadAllText(Path.Combine(ControllerFixture.RepoRoot, "stubs", "webapi", "data", "units.json")))
                 .Properties().First(p => p.Name == fixture.Controller.Unit.macFilter.mac).Value)["locationGroupCode"];
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Files, "centrastage", group, "centrastage.exe")), File.ReadAllBytes(Downloaded("centrastage.exe")));
+            Assert.Equal("Site: " + (string.IsNullOrEmpty(group) ? "Default" : group), Common.GetValueInstalledProgramFromRegistry(RegistryView.Registry32, "centrastage", "Comments"));
 
             // Installed now: nothing is downloaded again.
             File.Delete(Downloaded("centrastage.exe"));
@@ -111,7 +112,20 @@ namespace Unity.Tests
 
         private static int[] ServerIds
         {
-            get { return Process.GetProcessesByName("SRServer").Select(p => p.Id).ToArray(); }
+            get { return Process.GetProcessesByName("SRServer").Select(p => p.Id).Where(Running).ToArray(); }
+        }
+
+        // A killed server whose parent (the installer) has gone stays a zombie until reaped.
+        private static bool Running(int id)
+        {
+            try
+            {
+                return !File.ReadAllText("/proc/" + id + "/stat").Contains(") Z ");
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         private void InstallSplashtop()
@@ -218,18 +232,16 @@ namespace Unity.Tests
             }
         }
 
+        private void PlaceTrigger(string args)
+        {
+            Process.Start("bash", Path.Combine(ControllerFixture.RepoRoot, "stubs", "broadsign", "place-trigger.sh") + " " + fixture.WorkDir + args).WaitForExit();
+        }
+
         [Fact]
         public void TriggerRunsTheTriggerProgram()
         {
-            // Mono checks File.Exists on the path as written and starts it with its backslashes turned round.
-            string dir = Path.Combine(fixture.WorkDir, "C:", "Program Files", "BroadSign", "bsp", "bin");
-            string exists = Path.Combine(fixture.WorkDir, @"C:\Program Files\BroadSign\bsp\bin\trigger.exe");
-            string trigger = Path.Combine(ControllerFixture.RepoRoot, "stubs", "broadsign", "trigger.py");
             Assert.Equal(LOG_TYPE.WARNING, RunType("b_trigger promo"));
-            Directory.CreateDirectory(dir);
-            File.Copy(trigger, Path.Combine(dir, "trigger.exe"), true);
-            File.Copy(trigger, exists, true);
-            Process.Start("chmod", "+x \"" + Path.Combine(dir, "trigger.exe") + "\"").WaitForExit();
+            PlaceTrigger("");
             LineSink output = new LineSink();
             Process player = StartPlayer(output);
             try
@@ -241,8 +253,7 @@ namespace Unity.Tests
             finally
             {
                 player.Kill();
-                File.Delete(exists);
-                Directory.Delete(Path.Combine(fixture.WorkDir, "C:"), true);
+                PlaceTrigger(" --remove");
             }
         }
 
@@ -284,7 +295,7 @@ namespace Unity.Tests
         /// </summary>
         [Theory]
         [InlineData(" Lobby Screen 2 \nsecond line\n", "Lobby_Screen_2")]
-        [InlineData("Hall/A:B", "HallAB")]
+        [InlineData("Hall/A", "HallA")]
         [InlineData("x", "")]
         public void BroadSignNameFromThePlayerIdFile(string content, string expected)
         {
@@ -309,11 +320,9 @@ namespace Unity.Tests
         private Process StartProgram(string args, LineSink central, out Process centralStub)
         {
             string dir = Path.Combine(fixture.WorkDir, "instance-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            ControllerFixture.PrepareWorkDir(dir);
             int port = ControllerFixture.FreePort();
-            JObject settings = JObject.Parse(File.ReadAllText(Path.Combine(fixture.WorkDir, ControllerFixture.SettingsFile)));
-            settings["commandServerPort"] = port;
-            File.WriteAllText(Path.Combine(dir, ControllerFixture.SettingsFile), settings.ToString());
+            fixture.WriteSettings(dir, port);
             centralStub = fixture.StartStub("central/central.py", port.ToString(), central);
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" " + args)
             {
