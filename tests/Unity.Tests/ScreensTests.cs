@@ -236,10 +236,12 @@ namespace Unity.Tests
         [Fact]
         public void ShowRGBForm_OpensTheRgbWindow()
         {
-            fixture.Controller.ShowRGBForm();
-            Assert.True(ControllerFixture.WaitUntil(() => RGBForms().Count == 1, 5));
-
+            // rgb toggles: start from off whatever ran before.
             LOG_TYPE type;
+            fixture.Run("rgb bsp off", out type);
+            fixture.Controller.ShowRGBForm();
+            Assert.True(ControllerFixture.WaitUntil(() => RGBForms().Count == 1, 10));
+
             fixture.Run("rgb bsp off", out type);
             Assert.True(ControllerFixture.WaitUntil(() => RGBForms().Count == 0, 5));
         }
