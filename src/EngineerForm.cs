@@ -167,7 +167,7 @@ namespace Unity {
             e.Cancel = true;
 
             if (result == DialogResult.No) {
-                Hide();
+                Program.Controller.ToggleShowForms();
             }
         }
     }

@@ -1,12 +1,13 @@
 #!/usr/bin/env bash
 # Builds the program and its stand-ins' pieces, then starts it as the README says: from the folder run/
-# (its C:\TELVEFEN\... files are kept there), with the stand-ins' settings.json, the `shutdown`
-# stand-in first on PATH and the serial shim preloaded, on an Xvfb display when there is none.
+# (its C:\TELVEFEN\... files are kept there, laid out by stubs/prepare-run.sh), with the stand-ins'
+# settings.json, the `shutdown` stand-in first on PATH and the serial shim preloaded, on an Xvfb
+# display when there is none.
 # Arguments go to the program (nowd skips the watchdog).
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 bash "$root/stubs/setup.sh"
-mkdir -p "$root/run"/C:/TELVEFEN/Unity/{conf,Logs,unit_uptime}
+bash "$root/stubs/prepare-run.sh" "$root/run"
 cd "$root/run"
 settings=C:/TELVEFEN/Unity/conf/settings.json
 cp "$root/stubs/settings.json" "$settings"

@@ -394,9 +394,9 @@ namespace Unity.Classes
             try
             {
                 var timeZone = TimeZoneInfo.Local;
+                _timestampFileDate = ReadTimeStampFile();
                 if (timeZone.SupportsDaylightSavingTime)
                 {
-                    _timestampFileDate = ReadTimeStampFile();
                     if (timeZone.IsDaylightSavingTime(DateTime.UtcNow) && !timeZone.IsDaylightSavingTime(_timestampFileDate))
                     {
                         var later = DateTime.Now > ReadTimeStampFile() ? DateTime.Now : ReadTimeStampFile();

@@ -181,14 +181,14 @@ namespace Unity.Tests
         }
 
         /// <summary>
-        /// Creates the folders that MONO_IOMAP maps the program's C:\TELVEFEN\Unity\ paths to.
+        /// Lays out the folder as stubs/start.sh does: the folders that MONO_IOMAP maps the
+        /// program's C:\TELVEFEN\Unity\ paths to, and the links that File.Exists finds.
         /// </summary>
         public static void PrepareWorkDir(string dir)
         {
-            foreach (string folder in new[] { "conf", "Logs", "unit_uptime" })
-            {
-                Directory.CreateDirectory(Path.Combine(dir, "C:", "TELVEFEN", "Unity", folder));
-            }
+            Process prepare = Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(RepoRoot, "stubs", "prepare-run.sh") + "\" \"" + dir + "\"") { UseShellExecute = false });
+            prepare.WaitForExit();
+            Assert.Equal(0, prepare.ExitCode);
         }
 
         public static int FreePort()

@@ -85,10 +85,14 @@ namespace Unity.Tests
 
             fixture.Run("write_reg " + key + " hello", out type);
             Assert.Equal(LOG_TYPE.SUCCESS, type);
-            Assert.Contains("hello", fixture.Run("read_reg " + key, out type));
+            Assert.Equal("hello", fixture.Run("read_reg " + key, out type));
+            Assert.Equal(LOG_TYPE.INFO, type);
             fixture.Run("del_reg " + key, out type);
             Assert.Equal(LOG_TYPE.SUCCESS, type);
             Assert.DoesNotContain("hello", fixture.Run("read_reg " + key, out type));
+            Assert.Equal(LOG_TYPE.ERROR, type);
+            fixture.Run("del_reg " + key, out type);
+            Assert.Equal(LOG_TYPE.ERROR, type);
         }
 
         [Fact]
@@ -187,6 +191,24 @@ namespace Unity.Tests
             Form container = (Form)typeof(UnityController).GetField("m_pluginContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Controller);
             fixture.Controller.ToggleShowForms();
             Assert.False(OnUI(() => Program.Controller.MainForm.Visible || container.Visible));
+            fixture.Controller.ToggleShowForms();
+            Assert.True(OnUI(() => Program.Controller.MainForm.Visible && container.Visible));
+        }
+
+        [Fact]
+        public void CloseDialogHideEntersStealthMode()
+        {
+            Form container = (Form)typeof(UnityController).GetField("m_pluginContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Controller);
+            Program.Controller.MainForm.BeginInvoke((MethodInvoker)Program.Controller.MainForm.Close);
+            CloseDialog dialog = null;
+            Assert.True(ControllerFixture.WaitUntil(() => (dialog = OnUI(() => Application.OpenForms.OfType<CloseDialog>().FirstOrDefault())) != null, 10));
+            OnUI(() =>
+            {
+                ((RadioButton)typeof(CloseDialog).GetField("optHide", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Checked = true;
+                ((Button)typeof(CloseDialog).GetField("btnOK", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                return true;
+            });
+            Assert.True(ControllerFixture.WaitUntil(() => !OnUI(() => Program.Controller.MainForm.Visible || container.Visible), 10));
             fixture.Controller.ToggleShowForms();
             Assert.True(OnUI(() => Program.Controller.MainForm.Visible && container.Visible));
         }

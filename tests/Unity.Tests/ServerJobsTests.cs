@@ -211,11 +211,45 @@ namespace Unity.Tests
             Assert.True(ControllerFixture.WaitUntil(() => manager.IsConnected(), 60));
         }
 
+        /// <summary>
+        /// While the program runs, the record holds today's online mark alone; a gap longer than
+        /// uptimeOfflineDuration adds one offline entry, N its minutes, then the online mark.
+        /// </summary>
+        [Fact]
+        public void UptimeRecordMarksOnlyAGapAsOffline()
+        {
+            Assert.True(ControllerFixture.WaitUntil(() => UptimeRecord().StartsWith(DateTime.Now.ToString("yyyy'/'MM'/'dd") + ",1."), 30), UptimeRecord());
+            Assert.Matches(@"^[0-9/]{10},1\.\d\d:\d\d:\d\d$", UptimeRecord());
+
+            File.WriteAllText(Path.Combine(UptimeFolder, "timestampLog.txt"), Convert.ToString(DateTime.Now.AddMinutes(-10)));
+            UnitUptimeTracker tracker = new UnitUptimeTracker();
+            try
+            {
+                Assert.True(ControllerFixture.WaitUntil(() => UptimeRecord().Contains(",0."), 30), UptimeRecord());
+                Assert.Matches(@"^[0-9/]{10},1\.\d\d:\d\d:\d\d,0\.\d\d:\d\d:\d\d\.10,1\.\d\d:\d\d:\d\d$", UptimeRecord());
+            }
+            finally
+            {
+                tracker.Dispose();
+            }
+        }
+
+        private string UptimeFolder
+        {
+            get { return Path.Combine(fixture.WorkDir, "C:", "TELVEFEN", "Unity", "unit_uptime"); }
+        }
+
+        private string UptimeRecord()
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(Path.Combine(UptimeFolder, "uptimeCache.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
         [Fact]
         public void UptimeIsUploadedAtItsHour()
         {
-            // Mono maps C:\ paths when files are opened, not when folders are created: the run makes the folder.
-            Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "C:", "TELVEFEN", "Unity", "unit_uptime"));
+            // Once the program's own first check has written the record, so that the two do not write at once.
+            Assert.True(ControllerFixture.WaitUntil(() => UptimeRecord() != "", 30));
             int savedHour = Settings.uptimeInterval;
             Settings.uptimeInterval = DateTime.Now.Hour;
             int before = Posted("uptime").Length;

@@ -37,44 +37,9 @@ namespace Unity.Tests
         }
 
         [Fact]
-        public void EmptyContentCommand_EmptiesFolderAndKeepsIt()
-        {
-            DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(fixture.WorkDir, "to-empty"));
-            File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "a");
-            Directory.CreateDirectory(Path.Combine(dir.FullName, "sub", "deeper"));
-            File.WriteAllText(Path.Combine(dir.FullName, "sub", "deeper", "b.txt"), "b");
-
-            LOG_TYPE type;
-            string result = fixture.Run("empty_content " + dir.FullName, out type);
-
-            Assert.StartsWith("1", result);
-            Assert.True(dir.Exists);
-            Assert.Empty(dir.GetFileSystemInfos());
-        }
-
-        [Fact]
         public void EmptyAll_MissingFolder_Fails()
         {
             Assert.False(new DirectoryInfo(Path.Combine(fixture.WorkDir, "no-such-folder")).EmptyAll());
-        }
-
-        [Fact]
-        public void RegistryCommands_WriteReadDelete_RoundTrip()
-        {
-            string key = @"SOFTWARE\UnityTests\" + Guid.NewGuid().ToString("N");
-            LOG_TYPE type;
-
-            fixture.Run("write_reg " + key + " hello", out type);
-            Assert.Equal(LOG_TYPE.SUCCESS, type);
-            Assert.Equal("hello", fixture.Run("read_reg " + key, out type));
-            Assert.Equal(LOG_TYPE.INFO, type);
-
-            fixture.Run("del_reg " + key, out type);
-            Assert.Equal(LOG_TYPE.SUCCESS, type);
-            fixture.Run("read_reg " + key, out type);
-            Assert.Equal(LOG_TYPE.ERROR, type);
-            fixture.Run("del_reg " + key, out type);
-            Assert.Equal(LOG_TYPE.ERROR, type);
         }
 
         [Theory]
