@@ -30,7 +30,12 @@ namespace Unity.Tests
 
         private static T Control<T>(string name)
         {
-            return (T)typeof(EngineerForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Program.Controller.MainForm);
+            return Field<T>(Program.Controller.MainForm, name);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static T OnUI<T>(Func<T> read)
@@ -188,7 +193,7 @@ namespace Unity.Tests
         [Fact]
         public void ToggleShowFormsHidesAndShowsTheWindows()
         {
-            Form container = (Form)typeof(UnityController).GetField("m_pluginContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Controller);
+            Form container = Field<Form>(fixture.Controller, "m_pluginContainer");
             fixture.Controller.ToggleShowForms();
             Assert.False(OnUI(() => Program.Controller.MainForm.Visible || container.Visible));
             fixture.Controller.ToggleShowForms();
@@ -198,14 +203,14 @@ namespace Unity.Tests
         [Fact]
         public void CloseDialogHideEntersStealthMode()
         {
-            Form container = (Form)typeof(UnityController).GetField("m_pluginContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Controller);
+            Form container = Field<Form>(fixture.Controller, "m_pluginContainer");
             Program.Controller.MainForm.BeginInvoke((MethodInvoker)Program.Controller.MainForm.Close);
             CloseDialog dialog = null;
             Assert.True(ControllerFixture.WaitUntil(() => (dialog = OnUI(() => Application.OpenForms.OfType<CloseDialog>().FirstOrDefault())) != null, 10));
             OnUI(() =>
             {
-                ((RadioButton)typeof(CloseDialog).GetField("optHide", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Checked = true;
-                ((Button)typeof(CloseDialog).GetField("btnOK", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
+                Field<RadioButton>(dialog, "optHide").Checked = true;
+                Field<Button>(dialog, "btnOK").PerformClick();
                 return true;
             });
             Assert.True(ControllerFixture.WaitUntil(() => !OnUI(() => Program.Controller.MainForm.Visible || container.Visible), 10));
