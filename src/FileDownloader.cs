@@ -77,8 +77,8 @@ namespace Unity
         private void completed(object param)
         {
             // Every path ends by disposing the dialog, so it cannot be reused after either
-            // Completed call. A null param throws at GetType.
-            if (param.GetType().IsAssignableFrom(typeof(System.Net.WebResponse)))
+            // Completed call.
+            if (param is System.Net.WebResponse)
             {
                 //server response
                 System.Net.WebResponse response = param as System.Net.WebResponse;
@@ -87,7 +87,7 @@ namespace Unity
                 this.progressInfoLabel.Text = "100%";
 
             }
-            else if (param.GetType().IsAssignableFrom(typeof(System.Exception)))
+            else if (param is System.Exception)
             {
                 //it is exception
                 System.Exception exception = param as System.Exception;

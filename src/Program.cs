@@ -45,9 +45,9 @@ namespace Unity
             // launch watchdog
             try {
                 DateTime d = DateTime.Now;
-                // The log name is day, month and year joined without separators, so 1 November
-                // 2023 and 11 January 2023 both give "1112023" and share a file.
-                LogMainThread.Init(d.Day.ToString() + d.Month.ToString() + d.Year.ToString());
+                // The log name is day, month and year, each padded, joined without separators:
+                // 1 November 2023 gives "01112023".
+                LogMainThread.Init(d.ToString("ddMMyyyy"));
                 LogMainThread.WriteToFile("----------- Unity Has Started Up --------------");
                 // Passing "nowd" as the first argument skips the watchdog; any other argument, or
                 // none, calls EnableWatchdog.

@@ -50,29 +50,39 @@ namespace Unity {
             nvc.Add("mac", mac);
 
             string toSend = "screenshotUpload.jpg";
+            string result;
 
-            using (FileStream imageStream = new FileStream(imageLocation, FileMode.Open))
-            using (Bitmap img = new Bitmap(imageStream)) {
-                using (Bitmap img2 = new Bitmap(IOUtils.ScaleImage(img, 640, 480))) {
-                    IOUtils.changeQuality(toSend, img2, 70);
+            // A failure to read or scale the image is shown like a failed upload.
+            try {
+                // Read access only: the image shown in the dialog keeps the file open.
+                using (FileStream imageStream = new FileStream(imageLocation, FileMode.Open, FileAccess.Read))
+                using (Bitmap img = new Bitmap(imageStream)) {
+                    using (Bitmap img2 = new Bitmap(IOUtils.ScaleImage(img, 640, 480))) {
+                        IOUtils.changeQuality(toSend, img2, 70);
+                    }
                 }
+
+                result = WebUtils.HttpUploadFile(WebUtils.buildApiURL(Settings.screenshotPostURL), toSend, "uploaded_file", "image/jpeg", nvc, 0);
+            } catch (Exception e) {
+                result = "Error: " + e.Message;
             }
 
-            string result = WebUtils.HttpUploadFile(WebUtils.buildApiURL(Settings.screenshotPostURL), toSend, "uploaded_file", "image/jpeg", nvc, 0);
-
             // Controls may only be changed on the UI thread, so the result is passed back with
-            // Invoke.
-            this.Invoke(new MethodInvoker(() =>
-            {
-                loadingPictureBox.Visible = false;
-                // A result that starts with "Error" is treated as a failure, and the "Error: "
-                // prefix is removed before it is shown.
-                if (!result.StartsWith("Error")) {
-                    MessageBox.Show("Success!", "Screenshot POST");
-                } else {
-                    MessageBox.Show("Error Posting Screenshot:\n" + result.Replace("Error: ", ""), "Screeshot POST");
-                }
-            }));
+            // Invoke. A dialog closed meanwhile has nothing left to show it on.
+            try {
+                this.Invoke(new MethodInvoker(() =>
+                {
+                    loadingPictureBox.Visible = false;
+                    // A result that starts with "Error" is treated as a failure, and the "Error: "
+                    // prefix is removed before it is shown.
+                    if (!result.StartsWith("Error")) {
+                        MessageBox.Show("Success!", "Screenshot POST");
+                    } else {
+                        MessageBox.Show("Error Posting Screenshot:\n" + result.Replace("Error: ", ""), "Screeshot POST");
+                    }
+                }));
+            } catch (InvalidOperationException) {
+            }
             
         }
 

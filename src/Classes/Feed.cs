@@ -68,15 +68,15 @@ namespace Unity.Classes
             //Download the feed
             try
             {
-                // Prepare a WebClient
-                WebClient downloader = new WebClient();
-
                 // Make sure the temp folder exists before downloading
                 Directory.CreateDirectory(TEMP_STORE_PATH);
                 string downloadStorePath = TEMP_STORE_PATH + "feed_" + Path.GetFileNameWithoutExtension(this.store_path);
 
-                //Download and overwrite
-                downloader.DownloadFile(this.uri, downloadStorePath);
+                //Download and overwrite, with a WebClient that is disposed afterwards, on error too
+                using (WebClient downloader = new WebClient())
+                {
+                    downloader.DownloadFile(this.uri, downloadStorePath);
+                }
 
                 //Move the file to the correct work folder
                 string targetDir = Path.GetDirectoryName(this.store_path);

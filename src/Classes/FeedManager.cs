@@ -160,7 +160,10 @@ namespace Unity.Classes
                     time.ElapsedMilliseconds >= Config.Settings.feedCheckInterval * 1000)
                 {
                     string err = null;
-                    this.ForceSync(out err);
+                    if (this.ForceSync(out err) < 0)
+                    {
+                        this.Log("Unable to sync the feed list: " + err, LOG_TYPE.ERROR);
+                    }
 
                     // Start or restart the timer
                     if (time.IsRunning)

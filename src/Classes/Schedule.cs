@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using Unity_Common_Lib;
 
 namespace Unity.Classes
 {
@@ -95,7 +96,16 @@ namespace Unity.Classes
                 {
                     string val = value.ToString();
                     string config = Config.Settings.scheduleLastRuns;
-                    JObject lastRuns = JObject.Parse(config);
+                    JObject lastRuns;
+                    try
+                    {
+                        lastRuns = JObject.Parse(config);
+                    }
+                    catch (Exception)
+                    {
+                        // A record that cannot be read holds no run that could be read back, so it starts afresh
+                        lastRuns = new JObject();
+                    }
 
                     //Update the value if it already exists
                     if (lastRuns[this.Id.ToString()] != null) { lastRuns[this.Id.ToString()] = val; }
@@ -106,7 +116,10 @@ namespace Unity.Classes
                     Config.Settings.scheduleLastRuns = lastRuns.ToString();
                     Config.Settings.Save();
                 }
-                catch { return; }
+                catch (Exception e)
+                {
+                    Program.Controller.Log("Unable to record the last run of schedule " + this.Id + ": " + e.Message, LOG_TYPE.ERROR);
+                }
             }
         }
 
@@ -130,9 +143,9 @@ namespace Unity.Classes
                 if (retVal == true &&
                     this.Interval == 0)
                 {
-                    //startTime is the time of day to run, the last run date needs to be reset once is goes through this comparison for tomorrow
+                    //startTime is the time of day to run: once a day, when it has not run since today's startTime
                     if (now.TimeOfDay >= this.StartTime &&
-                        now - this.LastRun > new TimeSpan(0, 10, 0))
+                        this.LastRun < now.Date + this.StartTime)
                     {
                         retVal = true;
                     }
@@ -189,7 +202,7 @@ namespace Unity.Classes
                     name = s.name,
                     command = s.command,
                     start_date = DateTime.Parse(s.start_date),
-                    end_date = s.end_date != null ? DateTime.Parse(s.end_date) : DateTime.MinValue,
+                    end_date = !string.IsNullOrEmpty(s.end_date) ? DateTime.Parse(s.end_date) : DateTime.MinValue,
                     start_time = timeStrToTimeSpan(s.start_time),
                     end_time = timeStrToTimeSpan(s.end_time),
                     excluded_days = dayCSVToDayOfWeekList(s.excluded_days),

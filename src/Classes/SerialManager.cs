@@ -184,9 +184,15 @@ namespace Unity.Classes
 
         public bool SendCompleteCommand(string command, ComController.ResponseReceivedDelegate callback)
         {
-            // Send the command without prefixing or suffixing
-            string rawResult = "";
-            return this.controller.SendCompleteCommand(command, callback, ref rawResult);
+            bool setUp = this.setUp;
+            if (!this.setUp) { setUp = this.SetUp(); }
+            if (setUp)
+            {
+                // Send the command without prefixing or suffixing
+                string rawResult = "";
+                return this.controller.SendCompleteCommand(command, callback, ref rawResult);
+            }
+            else { return false; }
         }
 
         public ComController GetComController() { return this.controller; }

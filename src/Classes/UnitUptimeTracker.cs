@@ -35,8 +35,8 @@ namespace Unity.Classes
         private DateTime _lastStatusTime;
         private DateTime _timestampFileDate;
         /// <summary>
-        /// True when the timestamp file had no lines, for example on first run. The next entry is
-        /// then written as online only, with no offline part.
+        /// True when the timestamp file had no lines, or none that could be read, for example on
+        /// first run. The next entry is then written as online only, with no offline part.
         /// </summary>
         private bool _timestampFileBlank;
         private int _uploadCounter;
@@ -63,10 +63,10 @@ namespace Unity.Classes
             try
             {
                 Directory.CreateDirectory(SubDirectory);
-                // Due time 0 runs the first check at once. Each run then calls Change(60000, -1),
-                // which makes the timer fire once, 60 seconds after that run ends, so a slow run
-                // never overlaps the next one.
-                _timer = new Timer(update, null, 0, 60000);
+                // Due time 0 runs the first check at once, and only once. Each run then calls
+                // Change(60000, -1), which makes the timer fire once, 60 seconds after that run ends,
+                // so a slow run never overlaps the next one.
+                _timer = new Timer(update, null, 0, Timeout.Infinite);
             }
             catch (Exception ex)
             {
@@ -266,7 +266,7 @@ namespace Unity.Classes
                             {
                                 if (_timestampFileBlank)
                                 {
-                                    formattedLogEntry2 = DateTime.Now.ToString("yyyy") + "/" + DateTime.Now.Date.ToString("MM") + "/" + DateTime.Now.Date.ToString("dd") + ",1." + DateTime.Now.ToString("HH") + ":" + DateTime.Now.ToString("mm") + ":" + DateTime.Now.ToString("ss");
+                                    formattedLogEntry2 = Environment.NewLine + DateTime.Now.ToString("yyyy") + "/" + DateTime.Now.Date.ToString("MM") + "/" + DateTime.Now.Date.ToString("dd") + ",1." + DateTime.Now.ToString("HH") + ":" + DateTime.Now.ToString("mm") + ":" + DateTime.Now.ToString("ss");
                                 }
                                 else
                                 {
@@ -305,8 +305,8 @@ namespace Unity.Classes
                     }
                     // This is a same-day gap: the offline and online marks are appended to the
                     // current line. ts.Days is not checked here, so gaps of a day or more are left
-                    // to the branch above.
-                    if (!entryWritten && (ts.Hours > 0 || ts.Minutes >= Settings.uptimeOfflineDuration))
+                    // to the branch above. With no stored timestamp there is no gap to measure.
+                    if (!entryWritten && !_timestampFileBlank && (ts.Hours > 0 || ts.Minutes >= Settings.uptimeOfflineDuration))
                     {
                         string formattedLogEntry1 = null;
 
@@ -407,7 +407,8 @@ namespace Unity.Classes
                         var differencetime = latertime.Subtract(earliertime);
                         if ((differencetime.Days <= 0 && differencetime.Hours <= 0 && differencetime.Minutes <= Settings.uptimeOfflineDuration) || (((difference.Days <= 0 && difference.Hours <= 1 && (difference.Hours < 1 || difference.Minutes <= 1)))))
                         {
-                            Save(TimestampFile, Convert.ToString(DateTime.Now), false);
+                            _timestampFileDate = DateTime.Now;
+                            Save(TimestampFile, Convert.ToString(_timestampFileDate), false);
                         }
                     }
                 }
@@ -478,7 +479,7 @@ namespace Unity.Classes
 
         /// <summary>
         /// The last line in the file wins. An empty or unreadable file gives default(DateTime),
-        /// year 1, and for an empty file _timestampFileBlank is set so the callers can tell.
+        /// year 1, and sets _timestampFileBlank so the callers can tell.
         /// </summary>
         private DateTime ReadTimeStampFile()
         {
@@ -512,6 +513,8 @@ namespace Unity.Classes
             catch (Exception ex)
             {
                 Program.Controller.Log("Uptime 'ReadTimeStampFile' Error: " + ex.Message, LOG_TYPE.ERROR);
+                // An unreadable timestamp tells no more than an empty file.
+                _timestampFileBlank = true;
             }
             return tsTime;
         }

@@ -170,24 +170,20 @@ namespace Unity.Classes
                     ((HttpWebRequest)server_Request).ProtocolVersion = HttpVersion.Version10;
 
                     //pump our request over
-                    Stream myRequestStream = server_Request.GetRequestStream();
-                    myRequestStream.Write(dataStream, 0, dataStream.Length);
-                    myRequestStream.Close();
+                    using (Stream myRequestStream = server_Request.GetRequestStream())
+                    {
+                        myRequestStream.Write(dataStream, 0, dataStream.Length);
+                    }
 
-                    //build our response
-                    WebResponse serverResponseHeader = server_Request.GetResponse();
-                    myRequestStream = serverResponseHeader.GetResponseStream();
-
+                    //build our response; the usings close our various streams, on error too
+                    using (WebResponse serverResponseHeader = server_Request.GetResponse())
+                    using (Stream myResponseStream = serverResponseHeader.GetResponseStream())
                     //pump our response into a file stream > string
-                    StreamReader serverResponseDataStreamReader = new StreamReader(myRequestStream);
-
-                    //obtain our response data
-                    serverResponse = serverResponseDataStreamReader.ReadToEnd();
-
-                    //close our various streams
-                    serverResponseDataStreamReader.Close();
-                    myRequestStream.Close();
-                    serverResponseHeader.Close();
+                    using (StreamReader serverResponseDataStreamReader = new StreamReader(myResponseStream))
+                    {
+                        //obtain our response data
+                        serverResponse = serverResponseDataStreamReader.ReadToEnd();
+                    }
                 }
                 else //we're doing a GET with no params
                 {
@@ -414,25 +410,26 @@ namespace Unity.Classes
         /// <summary>
         /// Sends the trigger XML to the first address in ip only, and the rest of the array is not
         /// used. An empty array throws, and connect or write errors are not caught, so they reach
-        /// the caller.
+        /// the caller, once the client is closed.
         /// </summary>
         public static void wellefenTrigger(String triggerCode, int port, String[] ip)
         {
-            TcpClient client = new TcpClient();
+            using (TcpClient client = new TcpClient())
+            {
+                //We can send a trigger right after this connection gets established... no need to intercept the welcome message
+                String triggerXML = "<?xml version=\"1.0\" standalone=\"yes\"?><TriggerCampaign><Header>RCT</Header><Trigger>" + triggerCode + "</Trigger></TriggerCampaign>";
 
-            //We can send a trigger right after this connection gets established... no need to intercept the welcome message
-            String triggerXML = "<?xml version=\"1.0\" standalone=\"yes\"?><TriggerCampaign><Header>RCT</Header><Trigger>" + triggerCode + "</Trigger></TriggerCampaign>";
+                client.Connect(ip[0].Trim(), port);
 
-            client.Connect(ip[0].Trim(), port);
+                NetworkStream stream = client.GetStream();
+                System.Text.ASCIIEncoding encoder = new System.Text.ASCIIEncoding();
+                // ASCII encoding turns any non-ASCII character in triggerCode into '?'.
+                var buffer = encoder.GetBytes(triggerXML);
 
-            NetworkStream stream = client.GetStream();
-            System.Text.ASCIIEncoding encoder = new System.Text.ASCIIEncoding();
-            // ASCII encoding turns any non-ASCII character in triggerCode into '?'.
-            var buffer = encoder.GetBytes(triggerXML);
+                stream.Write(buffer, 0, buffer.Length);
 
-            stream.Write(buffer, 0, buffer.Length);
-
-            stream.Close();
+                stream.Close();
+            }
         }//wellefenTrigger
 
         //this function is from StackOverflow
@@ -477,17 +474,9 @@ namespace Unity.Classes
             {
                 Program.Controller.Log("Remote Path: " + remotePath, LOG_TYPE.MEDIUM);
 
-                // Each call assigns the shared callback field directly, replacing anything
-                // subscribed through the event. For non-component calls it stays null, and the
-                // handler travels in the UserState list instead.
-                myDownloadCallback = null;
-                if (callbackHandler != null)
-                {
-                    if (component)
-                    {
-                        myDownloadCallback = callbackHandler;
-                    }
-                }//if
+                // The handler travels with its own download, so a second download cannot take
+                // over the first one's: for component calls through DownloadCompleted, which also
+                // tells DownloadCallback's subscribers; otherwise in the UserState list.
 
                 String localPath = remotePath;
                 String downloadPath = "";
@@ -549,7 +538,7 @@ namespace Unity.Classes
                     {
                         if (component)
                         {
-                            client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadCompleted);
+                            client.DownloadFileCompleted += (sender, e) => DownloadCompleted(sender, e, callbackHandler);
 
                             // This call returns at once. Completion runs later in
                             // DownloadCompleted, which also disposes the client it receives as
@@ -573,12 +562,14 @@ namespace Unity.Classes
 
         }//DownloadFile
 
-        public static void DownloadCompleted(object sender, AsyncCompletedEventArgs e)
+        public static void DownloadCompleted(object sender, AsyncCompletedEventArgs e, DownloadCallbackEventHandler downloadCallback = null)
         {
             //deal with arguements and sender so that the client can be disposed
 
             WebClient client = (WebClient)sender;
             object data = e.UserState;
+            // This download's own handler, then DownloadCallback's subscribers
+            DownloadCallbackEventHandler callback = (DownloadCallbackEventHandler)Delegate.Combine(downloadCallback, myDownloadCallback);
 
             try
             {
@@ -597,7 +588,7 @@ namespace Unity.Classes
 
                     // With no callback set, a successful download keeps its timestamped ".tmp"
                     // name and is never renamed.
-                    if (myDownloadCallback != null)
+                    if (callback != null)
                     {
                         //renaming the file
                         List<String> arg = (List<String>)data;
@@ -630,7 +621,7 @@ namespace Unity.Classes
 
                         Program.Controller.Log("File Path Renamed To: " + absolutePath, LOG_TYPE.LOW);
 
-                        myDownloadCallback.Invoke(data, true);
+                        callback.Invoke(data, true);
                     }//if
                 }//if
 
@@ -652,9 +643,9 @@ namespace Unity.Classes
                         Program.Controller.Log("Err Downloading File. Unable to Delete File: " + ex.Message + ".", LOG_TYPE.ERROR);
                     }//catch
 
-                    if (myDownloadCallback != null)
+                    if (callback != null)
                     {
-                        myDownloadCallback.Invoke(data, false);
+                        callback.Invoke(data, false);
                     }//if
                 }//else if
 
@@ -675,9 +666,9 @@ namespace Unity.Classes
 
                     }//catch
 
-                    if (myDownloadCallback != null)
+                    if (callback != null)
                     {
-                        myDownloadCallback.Invoke(data, false);
+                        callback.Invoke(data, false);
                     }//if
                 }//if
 

@@ -17,7 +17,7 @@ namespace Unity.Commands
         // Longest wait for WebUtils' callback, which never comes when the download does not start.
         private const int DownloadTimeoutMs = 10 * 60 * 1000;
 
-        // WebUtils keeps one callback at a time, so downloads run one after another.
+        // Downloads run one after another, so two of the same file never race for its name.
         private static readonly object _downloadLock = new object();
 
         public Command_DownloadFile()

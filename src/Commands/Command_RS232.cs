@@ -29,8 +29,9 @@ namespace Unity.Commands
         /// </summary>
         static int ResponseTimeout = 3; // In secs
         private string response;
-        private bool responseTimedOut; // Used to check if a response has Timed Out
-        private bool waitForMultiResponse;
+        // Set by the timer and serial threads while Execute's thread waits on them
+        private volatile bool responseTimedOut; // Used to check if a response has Timed Out
+        private volatile bool waitForMultiResponse;
         /// <summary>
         /// Read replies from several monitors, joined with "|" in arrival order.
         /// </summary>
@@ -108,13 +109,20 @@ namespace Unity.Commands
                 // False means the cached file must be used.
                 bool useFallback = false;
 
-                // If the DB Info has been downloaded successfully
-                if (data != "")
+                // If the DB Info has been downloaded successfully: a reply that is not JSON counts
+                // as none, and the cached file is used
+                JObject jsonData = null;
+                try
                 {
-                    JObject jsonData = JObject.Parse(data);
-
+                    jsonData = JObject.Parse(data);
+                }
+                catch (JsonException)
+                {
+                }
+                if (jsonData != null)
+                {
                     // Only a "success" value of "true", in any case, counts as a valid download.
-                    if (jsonData["success"].ToString().Equals("true", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals((string)jsonData["success"], "true", StringComparison.OrdinalIgnoreCase))
                     {
                         Program.Controller.Log("Get RS232 Commands = true", LOG_TYPE.INFO);
 
@@ -181,14 +189,18 @@ namespace Unity.Commands
                 // Fallback Mechanism - Use file as a fallback incase DB sends false!
                 if (!useFallback)
                 {
-                    // Here the "F" tag is not added, so a cached message is only treated as
-                    // complete if it already starts with "F".
+                    // As above, a cached message marked "Full" is tagged as complete.
                     Program.Controller.Log("Unable to load commands from DB. So trying to use local commands instead!", LOG_TYPE.WARNING);
 
                     string localData = RSMain.GetDataFromFile();
                     rsMain = RSMain.DeserializeJSONString(localData, rsMain);
                     // Get the 'message' from the rs formatted data (F - Full)
                     message = RSMain.GetRSValueFromKey(unityCommand, rsMain, "message");
+
+                    if (RSMain.GetRSValueFromKey(unityCommand, rsMain, "FullorMessageCommand") == "Full")
+                    {
+                        message = "F " + message;
+                    }
                 }
 
                 // Any message starting with "F" is sent as a complete command, with all spaces
@@ -197,6 +209,12 @@ namespace Unity.Commands
                 {
                     message = message.Remove(0, 1);
                     message = message.Replace(" ", "");
+
+                    // The previous timer is disposed before a new one is made
+                    if (_responseTimer != null)
+                    {
+                        _responseTimer.Dispose();
+                    }
 
                     // Setup Response Timer
                     Command_RS232._responseTimer = new System.Timers.Timer();
@@ -378,6 +396,12 @@ namespace Unity.Commands
             }
 
             _responseTimer.Stop();
+            // No monitor replied
+            if (multiresponse == "")
+            {
+                result = ("0.Failed to receive response!");
+                return LOG_TYPE.ERROR;
+            }
             result = ("1." + multiresponse);
             return LOG_TYPE.SUCCESS;
         }

@@ -90,7 +90,7 @@ namespace Unity.Config
         /// Settings field and the matching Defaults entry, so that a later Save writes the same
         /// value back. Keys that are absent leave both untouched. A key whose value cannot be cast
         /// to the expected bool, int or string throws, which ends the whole read at that point,
-        /// skips the plugin file as well, and is swallowed by the outer catch.
+        /// skips the plugin file as well, and is logged by the outer catch.
         /// </summary>
         public static void UpdateFromSettingsFile()
         {
@@ -251,13 +251,10 @@ namespace Unity.Config
                                 }
 
 
-                                // The file key carries a NEW suffix but the value is stored under
-                                // uptimePostURL in Defaults, so the next Save writes it as
-                                // uptimePostURL. A file produced by Save is then no longer read
-                                // back for this setting.
-                                if (data["uptimePostURLNEW"] != null)
+                                // Read under the key that Save writes it as.
+                                if (data["uptimePostURL"] != null)
                                 {
-                                    Settings.uptimePostURL = (String)data["uptimePostURLNEW"];
+                                    Settings.uptimePostURL = (String)data["uptimePostURL"];
                                     Settings.Defaults["uptimePostURL"] = Settings.uptimePostURL;
                                 }
 
@@ -513,8 +510,9 @@ namespace Unity.Config
                     // throw.
                     UpdatePluginsFromPath();
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Program.Controller.Log("Unable to read the settings file. ERR: " + e.Message, Unity_Common_Lib.LOG_TYPE.ERROR);
                 }
             
         }

@@ -29,13 +29,12 @@ namespace Unity.Config
 
                 string data = JsonConvert.SerializeObject(pcInfo, Formatting.Indented);
                 Program.Controller.Log("Save PC Info To File: " + PCInfoPath, LOG_TYPE.INFO);
-                // Errors are swallowed, so a failed save leaves the previous file untouched
-                // without any log entry.
+                // A failed save leaves the previous file untouched, and is logged.
                 Classes.Common.SaveDataToFile(data, PCInfoPath);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Program.Controller.Log("Unable to save PC info. ERR: " + e.Message, LOG_TYPE.ERROR);
             }
         }
 

@@ -533,10 +533,10 @@ namespace Unity.Config
                 if (directory != null) Directory.CreateDirectory(directory);
                 try
                 {
-                    // FileMode.Create truncates config.json as soon as it opens, so an exception
-                    // while writing leaves it empty or cut short. The exception is only logged.
-                    using (FileStream stream = File.Open(SettingsPath, FileMode.Create))
-                    using (var sw = new StreamWriter(stream))
+                    // The whole text is made first and config.json is written only once it is
+                    // complete, so an exception while writing leaves the file as it was. The
+                    // exception is only logged.
+                    using (var sw = new StringWriter())
                     using (var jw = new JsonTextWriter(sw))
                     {
                         // start writing of config file to disk
@@ -548,16 +548,16 @@ namespace Unity.Config
                             jw.WritePropertyName(key);
                             // Every value is written as a JSON string, so true is saved as "True"
                             // and 3600 as "3600", and GetValue converts them back on read. Real CR
-                            // and LF characters are dropped, and so is any backslash followed by r
-                            // or n, so a stored path like C:\new is saved as C:ew.
+                            // and LF characters are dropped; a backslash is kept, so a stored path
+                            // like C:\new is saved as it is.
                             jw.WriteValue(
-                                Instance._values[key].ToString().Replace("\n", "").Replace("\r", "")
-                                .Replace("\\r", "").Replace("\\n", ""));
+                                Instance._values[key].ToString().Replace("\n", "").Replace("\r", ""));
                         }
 
                         // end config file
                         jw.WriteEndObject();
                         jw.Flush();
+                        File.WriteAllText(SettingsPath, sw.ToString());
                     }
                 }
                 catch (Exception exception)
@@ -1008,7 +1008,7 @@ namespace Unity.Config
 
         public static void UpdateGlobalSettings()
         {
-            // Any conversion failure stops the remaining keys silently, and the keys before it
+            // Any conversion failure stops the remaining keys, and is logged; the keys before it
             // stay changed.
             try
             {
@@ -1100,8 +1100,9 @@ namespace Unity.Config
                     Defaults["feedCheckInterval"] = Convert.ToInt32(feedCheckInterval_json);
                 }
             }
-            catch(Exception)
+            catch(Exception e)
             {
+                Program.Controller.Log("Unable to apply the global settings. ERR: " + e.Message, LOG_TYPE.Error);
             }
         }
 

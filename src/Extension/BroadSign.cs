@@ -186,15 +186,15 @@ namespace Unity.Extension
                 string broadsignName = Program.Controller.Unit.BroadSignName;
                 string newBroadsignName = BroadSign.getBroadSignName();
 
-                // An empty new name also counts as a change, so losing the player file renames the
-                // unit to an empty name.
+                // An empty new name also counts as a change: losing the player file gives the unit
+                // the PC name back.
                 if (broadsignName != newBroadsignName)
                 {
                     // Broadsign Name has been changed
                     Program.Controller.Unit.BroadSignName = newBroadsignName;
                     // If there has been a change update the postInfo
                     // Update broadsign name & update name change also.
-                    Program.Controller.Unit.PCName = Program.Controller.Unit.BroadSignName;
+                    Program.Controller.Unit.PCName = newBroadsignName != string.Empty ? newBroadsignName : Environment.MachineName;
                     // Runs the PostInfo command so the server gets the new name.
                     Program.Controller.ExecuteCommand(Program.Controller.CommandManager.GetCommandKeyword(typeof(Commands.Command_PostInfo)));
 

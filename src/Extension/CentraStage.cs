@@ -127,7 +127,7 @@ namespace Unity.Extension
                             {
 
                                 locationCode = "Default";
-                                centrastageURIPath = WebUtils.buildApiURL(Settings.extensionsPath + Settings.centrastagePath + locationCode + "/" + CentraStageEXE).AbsoluteUri;
+                                centrastageURIPath = WebUtils.buildApiURL(Settings.centrastagePath + locationCode + "/" + CentraStageEXE).AbsoluteUri;
                                 Program.Controller.Log("Failed to download CentraStage, so retrying to download the 'Default' CentraStage: " + centrastageURIPath, type);
 
 
@@ -238,14 +238,15 @@ namespace Unity.Extension
             {
                 if (File.Exists(CentraStageProgramFiles64Path + CentraStageUninstallEXE))
                 {
-                    Process.Start(CentraStageProgramFiles64Path + CentraStageUninstallEXE);
+                    // The install waits for the uninstall to end
+                    Process.Start(CentraStageProgramFiles64Path + CentraStageUninstallEXE).WaitForExit();
                     Program.Controller.Log("Uninstalling CentraStage (x64)", LOG_TYPE.GENERAL);
                     return true;
                 }
 
                 if (File.Exists(CentraStageProgramFiles86Path + CentraStageUninstallEXE))
                 {
-                    Process.Start(CentraStageProgramFiles86Path + CentraStageUninstallEXE);
+                    Process.Start(CentraStageProgramFiles86Path + CentraStageUninstallEXE).WaitForExit();
                     Program.Controller.Log("Uninstalling CentraStage (x86) ... ", LOG_TYPE.GENERAL);
                     return true;
                 }

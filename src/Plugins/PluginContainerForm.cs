@@ -74,14 +74,16 @@ namespace Unity.Plugins
                 stealthMode = !showForms;
                 if (showForms)
                 {
+                    // The container first, so that its children are shown inside a visible one
+                    Show();
                     foreach (Form form in OwnedForms)
                     {
                         if (!form.IsDisposed)
                         {
-                            form.Show(this);
+                            // An MDI child is not top-level: it is shown in the container, with no owner
+                            form.Show();
                         }
                     }
-                    Show();
                 }
                 else
                 {

@@ -82,7 +82,8 @@ namespace Unity.SocketCommunicator {
         private int serverPort;
         private bool connected;
         /// <summary>
-        /// Starts as true so the first ping after connecting is timed.
+        /// Set when a ping is sent (SetExpectingPing), so that its reply is timed. The listener
+        /// clears it while the link is down: Central sends PING unasked only in the handshake.
         /// </summary>
         private bool expectingPing = true;
         private bool readIncoming = true;
@@ -116,10 +117,13 @@ namespace Unity.SocketCommunicator {
         }
 
         /// <summary>
-        /// Creates a fresh TcpClient because a closed one cannot be reused. The old client is not
+        /// Creates a fresh TcpClient because a closed one cannot be reused. The old client is
         /// closed here.
         /// </summary>
         public void Reset() {
+            if (client != null) {
+                client.Close();
+            }
             client = new TcpClient();
             client.SendTimeout = 10000;
             client.ReceiveTimeout = 10000;
@@ -160,10 +164,10 @@ namespace Unity.SocketCommunicator {
                 payload.Add((byte)101);
                 payload.AddRange(Encoding.UTF8.GetBytes(Program.Controller.Unit.PCName).ToList());
                 connect.AddBytePayload(payload.ToArray());
-                SyncSendMessage(connect);
+                // A CONNECT that cannot be sent fails the handshake with the send's error.
+                result = SyncSendMessage(connect);
 
-                connected = true;
-                result.success = true;
+                connected = result.success;
                 // Callback runs on the connect thread, not on the UI thread.
                 Callback(result);
             }
@@ -203,10 +207,11 @@ namespace Unity.SocketCommunicator {
 
         /// <summary>
         /// Waits up to 30 s for each worker thread to finish, and kills the whole process if one is
-        /// still alive after that. readIncoming is cleared first so that the listener loop can
-        /// exit.
+        /// still alive after that. The reconnect timer is disposed and readIncoming is cleared
+        /// first, so that nothing connects again and the listener loop can exit.
         /// </summary>
         public void Dispose(bool temporary) {
+            _timer.Dispose();
             readIncoming = false;
             if (connectThread != null && connectThread.IsAlive) {
                 connectThread.Join(30000);
@@ -484,8 +489,8 @@ namespace Unity.SocketCommunicator {
                 IsUnitActive = true;
 
                 // Reset replaces the client before connecting, because a client that has failed or
-                // closed cannot connect again.
-                if (!IsConnected())
+                // closed cannot connect again. A connect still under way is left to finish.
+                if (!IsConnected() && (connectThread == null || !connectThread.IsAlive))
                 {
                     Reset();
                     AsyncConnect(Program.Controller.SocketConnectionStateChange);

@@ -193,11 +193,14 @@ namespace Unity.Tests
         [Fact]
         public void ToggleShowFormsHidesAndShowsTheWindows()
         {
-            Form container = Field<Form>(fixture.Controller, "m_pluginContainer");
+            Unity.Plugins.PluginContainerForm container = Field<Unity.Plugins.PluginContainerForm>(fixture.Controller, "m_pluginContainer");
+            Form plugin = OnUI(() => new Form());
+            OnUI(() => { container.AddForm(plugin); return true; });
             fixture.Controller.ToggleShowForms();
-            Assert.False(OnUI(() => Program.Controller.MainForm.Visible || container.Visible));
+            Assert.False(OnUI(() => Program.Controller.MainForm.Visible || container.Visible || plugin.Visible));
             fixture.Controller.ToggleShowForms();
-            Assert.True(OnUI(() => Program.Controller.MainForm.Visible && container.Visible));
+            Assert.True(OnUI(() => Program.Controller.MainForm.Visible && container.Visible && plugin.Visible));
+            container.RemoveForm(plugin);
         }
 
         [Fact]

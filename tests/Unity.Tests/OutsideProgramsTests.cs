@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -57,6 +58,15 @@ namespace Unity.Tests
             File.Delete(Downloaded("news.xml"));
             Run("download " + WebURL("feeds/news.xml"), LOG_TYPE.SUCCESS);
             Assert.Equal(File.ReadAllBytes(Path.Combine(Files, "feeds", "news.xml")), File.ReadAllBytes(Downloaded("news.xml")));
+
+            // Two downloads at once: each one's handler hears of its own, under its file's name.
+            File.Delete(Downloaded("news.xml"));
+            string first = null, second = null;
+            WebUtils.DownloadFile(WebURL("feeds/news.xml"), "", (param, success) => first = success ? ((List<string>)param)[0] : "failed");
+            WebUtils.DownloadFile(WebURL("centrastage/Default/centrastage.exe"), "", (param, success) => second = success ? ((List<string>)param)[0] : "failed");
+            Assert.True(ControllerFixture.WaitUntil(() => first != null && second != null, 20), first + " " + second);
+            Assert.Equal("news.xml centrastage.exe", first + " " + second);
+            Assert.True(File.Exists(Downloaded("news.xml")));
         }
 
         [Fact]
@@ -280,6 +290,12 @@ namespace Unity.Tests
                 broadSign = new BroadSign();
                 Assert.True(ControllerFixture.WaitUntil(() => unit.BroadSignName == name && unit.PCName == name, 20));
                 Assert.True(ControllerFixture.WaitUntil(() => File.Exists(posted) && File.ReadAllLines(posted).Any(l => (string)JObject.Parse(l)["pcName"] == name), 20));
+
+                // A player ID that can no longer be used gives the unit its PC name back.
+                broadSign.Dispose();
+                File.WriteAllText(PlayerIdFile, "x");
+                broadSign = new BroadSign();
+                Assert.True(ControllerFixture.WaitUntil(() => unit.BroadSignName == "" && unit.PCName == Environment.MachineName, 20));
             }
             finally
             {

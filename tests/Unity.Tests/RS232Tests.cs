@@ -134,6 +134,8 @@ namespace Unity.Tests
 
             Settings.useSerial = false;
             Assert.Equal("Serial Port Communication disabled in preferences", Run("chk_serial", LOG_TYPE.INFO));
+            // A whole frame sent before any set-up, which now fails, is refused.
+            Assert.False(new Unity.Classes.SerialManager((message, type) => { }).SendCompleteCommand("AA11010114", response => { }));
         }
 
         [Fact]
@@ -175,6 +177,8 @@ namespace Unity.Tests
             try
             {
                 Assert.Equal("1.1:ACK:12:28", Run("rs volume-status 1", LOG_TYPE.SUCCESS));
+                // A cached row marked Full is still sent as the whole frame it holds.
+                Assert.Equal("1.1:ACK:11:01", Run("rs power-on-id1 1", LOG_TYPE.SUCCESS));
             }
             finally
             {

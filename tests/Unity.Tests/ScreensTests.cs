@@ -271,6 +271,17 @@ namespace Unity.Tests
             main.BeginInvoke((MethodInvoker)message.Close);
             ControllerFixture.WaitUntil(() => OnUI(() => !message.Visible), 5);
             main.Invoke((MethodInvoker)dialog.Close);
+
+            // A screenshot that can no longer be read is an error shown like a failed upload.
+            main.Invoke((MethodInvoker)open.PerformClick);
+            dialog = OnUI(() => Application.OpenForms.OfType<ScreenshotDialog>().Single());
+            File.Delete(fixture.Controller.Unit.ScreenshotLocation);
+            main.Invoke((MethodInvoker)((Button)field("postScreenshotButton")).PerformClick);
+            Assert.True(ControllerFixture.WaitUntil(() => (message = OnUI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Screeshot POST"))) != null, 10));
+            Assert.False(OnUI(() => ((PictureBox)field("loadingPictureBox")).Visible));
+            main.BeginInvoke((MethodInvoker)message.Close);
+            ControllerFixture.WaitUntil(() => OnUI(() => !message.Visible), 5);
+            main.Invoke((MethodInvoker)dialog.Close);
         }
 
         [Theory]

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Unity.Classes;
@@ -166,6 +167,49 @@ namespace Unity.Tests
             Assert.True(DateTime.Now - DateTime.Parse((string)JObject.Parse(Settings.scheduleLastRuns)[id]) < TimeSpan.FromSeconds(30));
         }
 
+        /// <summary>
+        /// A schedule with interval 0 and no end date runs once a day from its start time; its run
+        /// is recorded even when the record held nothing readable.
+        /// </summary>
+        [Fact]
+        public void DailyScheduleRunsOnceADayFromItsStartTime()
+        {
+            string saved = Settings.scheduleLastRuns;
+            try
+            {
+                Schedule daily = Schedule.buildFromJSON("{\"id\": 901, \"command\": \"chk_network\", \"start_date\": \"2024-01-01\", \"start_time\": \"00:00:00\", \"interval\": 0}");
+                Settings.scheduleLastRuns = "";
+                daily.LastRun = DateTime.Today.AddSeconds(-1);
+                Assert.True(daily.RunNow);
+                daily.LastRun = DateTime.Today;
+                Assert.False(daily.RunNow);
+            }
+            finally
+            {
+                Settings.scheduleLastRuns = saved;
+            }
+        }
+
+        /// <summary>
+        /// Settings.Save writes config.json whole: one that fails partway leaves the file as it was.
+        /// </summary>
+        [Fact]
+        public void FailedSettingsSaveKeepsConfigJson()
+        {
+            string url = Settings.internetCheckURL;
+            try
+            {
+                Settings.Save();
+                // A null value makes the save throw partway.
+                Settings.internetCheckURL = null;
+                Assert.Equal(url, (string)JObject.Parse(File.ReadAllText(Path.Combine(fixture.WorkDir, "C:", "TELVEFEN", "Unity", "conf", "config.json")))["internetCheckURL"]);
+            }
+            finally
+            {
+                Settings.internetCheckURL = url;
+            }
+        }
+
         [Fact]
         public void CentralHandshakeAndPing()
         {
@@ -209,6 +253,14 @@ namespace Unity.Tests
             manager.SyncClose(true);
             Assert.True(ControllerFixture.WaitUntil(() => CentralSaid("<- " + fixture.Controller.Unit.macFilter.mac + " DISCONNECT RESTARTING"), 10));
             Assert.True(ControllerFixture.WaitUntil(() => manager.IsConnected(), 60));
+
+            // A manager disposed of connects no more, whatever its timer would do.
+            string connect = "<- " + fixture.Controller.Unit.macFilter.mac + " CONNECT ";
+            SocketManager other = new SocketManager((message, type) => { });
+            Assert.True(ControllerFixture.WaitUntil(() => other.IsConnected(), 60));
+            other.Dispose();
+            int connects = fixture.CentralOutput.Text.Split('\n').Count(l => l.StartsWith(connect));
+            Assert.False(ControllerFixture.WaitUntil(() => CentralSaid(connect, connects + 1), Settings.centralInterval + 5));
         }
 
         /// <summary>
@@ -227,6 +279,66 @@ namespace Unity.Tests
             {
                 Assert.True(ControllerFixture.WaitUntil(() => UptimeRecord().Contains(",0."), 30), UptimeRecord());
                 Assert.Matches(@"^[0-9/]{10},1\.\d\d:\d\d:\d\d,0\.\d\d:\d\d:\d\d\.10,1\.\d\d:\d\d:\d\d$", UptimeRecord());
+            }
+            finally
+            {
+                tracker.Dispose();
+            }
+
+            // A timestamp left all NUL by a power loss tells of no gap: a new day's line holds the
+            // online mark alone, and the same day's line gets nothing.
+            string today = DateTime.Now.ToString("yyyy'/'MM'/'dd");
+            string yesterday = DateTime.Now.AddDays(-1).ToString("yyyy'/'MM'/'dd") + ",1.10:00:00";
+            Assert.Matches("^" + yesterday + "\n" + today + @",1\.\d\d:\d\d:\d\d$", UptimeAfterLostTimestamp(yesterday));
+            Assert.Equal(today + ",1.00:00:00", UptimeAfterLostTimestamp(today + ",1.00:00:00"));
+        }
+
+        /// <summary>
+        /// The program started as the README starts it, in Berlin's time zone, the first minute after
+        /// its clocks went forward (libfaketime sets the clock): the hour they skipped is no gap.
+        /// </summary>
+        [Fact]
+        public void UptimeRecordSkipsTheClockJumpIntoSummerTime()
+        {
+            string workDir = Path.Combine(fixture.WorkDir, "summer-time");
+            ControllerFixture.PrepareWorkDir(workDir);
+            fixture.WriteSettings(workDir, ControllerFixture.FreePort());
+            string uptime = Path.Combine(workDir, "C:", "TELVEFEN", "Unity", "unit_uptime");
+            File.WriteAllText(Path.Combine(uptime, "uptimeCache.txt"), "2026/03/29,1.00:10:00");
+            File.WriteAllText(Path.Combine(uptime, "timestampLog.txt"), Convert.ToString(new DateTime(2026, 3, 29, 1, 59, 40)));
+
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" nowd")
+            {
+                UseShellExecute = false,
+                WorkingDirectory = workDir
+            };
+            info.EnvironmentVariables["TZ"] = "Europe/Berlin";
+            info.EnvironmentVariables["FAKETIME"] = "@2026-03-29 03:00:40";
+            info.EnvironmentVariables["LD_PRELOAD"] = "/usr/lib/x86_64-linux-gnu/faketime/libfaketimeMT.so.1";
+            Process program = Process.Start(info);
+            try
+            {
+                Assert.True(ControllerFixture.WaitUntil(() => File.ReadAllText(Path.Combine(uptime, "timestampLog.txt")).StartsWith(Convert.ToString(new DateTime(2026, 3, 29, 3, 0, 0)).Substring(0, 13)), 60));
+                Thread.Sleep(1000);
+                Assert.Equal("2026/03/29,1.00:10:00", File.ReadAllText(Path.Combine(uptime, "uptimeCache.txt")));
+            }
+            finally
+            {
+                program.Kill();
+            }
+        }
+
+        private string UptimeAfterLostTimestamp(string record)
+        {
+            string timestamp = Path.Combine(UptimeFolder, "timestampLog.txt");
+            File.WriteAllText(Path.Combine(UptimeFolder, "uptimeCache.txt"), record);
+            File.WriteAllText(timestamp, new string('\0', 19));
+            UnitUptimeTracker tracker = new UnitUptimeTracker();
+            try
+            {
+                DateTime written;
+                Assert.True(ControllerFixture.WaitUntil(() => DateTime.TryParse(File.ReadAllText(timestamp), out written), 30));
+                return UptimeRecord();
             }
             finally
             {

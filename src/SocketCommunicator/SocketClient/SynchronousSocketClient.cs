@@ -79,6 +79,11 @@ namespace Unity.SocketCommunicator.SocketClient
                         error = true;
                         return e.Message;
                     }
+                    finally
+                    {
+                        // Released on failure too
+                        sender.Close();
+                    }
                 }
                 catch (Exception e)
                 {
