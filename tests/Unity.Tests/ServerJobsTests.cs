@@ -202,7 +202,7 @@ namespace Unity.Tests
                 Settings.Save();
                 // A null value makes the save throw partway.
                 Settings.internetCheckURL = null;
-                Assert.Equal(url, (string)JObject.Parse(File.ReadAllText(Path.Combine(fixture.WorkDir, "C:", "TELVEFEN", "Unity", "conf", "config.json")))["internetCheckURL"]);
+                Assert.Equal(url, (string)JObject.Parse(File.ReadAllText(Settings.SettingsPath))["internetCheckURL"]);
             }
             finally
             {
