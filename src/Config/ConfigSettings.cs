@@ -689,9 +689,7 @@ namespace Unity.Config
 
                         if (data != null)
                         {
-                            JToken temp = data[key];
-                            
-                            return temp;
+                            return data[key];
 
                         }
                     }

@@ -384,9 +384,9 @@ namespace Unity.Config
             set
             {
                 var jsonArray = new JArray();
-                foreach (var trigger in value)
+                foreach (var plugin in value)
                 {
-                    jsonArray.Add(trigger);
+                    jsonArray.Add(plugin);
                 }
                 SetValue("enabledPlugins", jsonArray.ToString());
                 // Also copied into Defaults, so GetJSONSettingsList still shows the list if the
@@ -820,36 +820,36 @@ namespace Unity.Config
                     _globalData = GetGlobalData();
 
                 var jsonResponse = GetJSONSettingsDB();
-                JObject rss = JObject.Parse(jsonResponse);
+                JObject response = JObject.Parse(jsonResponse);
                 // A response with no success key throws here, and an empty response from
                 // GetJSONSettingsDB fails JObject.Parse. Both end in the catch and return false.
-                if ((rss["success"]).ToString().Equals("true", StringComparison.OrdinalIgnoreCase))
+                if ((response["success"]).ToString().Equals("true", StringComparison.OrdinalIgnoreCase))
                 {
 
-                    JToken commandServerHost_json = rss["commandServerHost"];
-                    JToken commandServerPort_json = rss["commandServerPort"];
-                    JToken screenshotPostInterval_json = rss["screenshotPostInterval"];
-                    JToken infoPostInterval_json = rss["infoPostInterval"];
-                    JToken uptimeInterval_json = rss["uptimeInterval"];
-                    JToken uptimeOfflineDuration_json = rss["uptimeOfflineDuration"];
-                    JToken rgbTimer_json = rss["rgbTimer"];
-                    JToken centraStageForceInstall_json = rss["centraStageForceInstall"];
-                    JToken comPort_json = rss["comPort"];
-                    JToken centralInterval_json = rss["centralInterval"];
-                    JToken printSerialResponse_json = rss["printSerialResponse"];
-                    JToken enabledPlugins_json = rss["enabledPlugins"];
+                    JToken commandServerHost_json = response["commandServerHost"];
+                    JToken commandServerPort_json = response["commandServerPort"];
+                    JToken screenshotPostInterval_json = response["screenshotPostInterval"];
+                    JToken infoPostInterval_json = response["infoPostInterval"];
+                    JToken uptimeInterval_json = response["uptimeInterval"];
+                    JToken uptimeOfflineDuration_json = response["uptimeOfflineDuration"];
+                    JToken rgbTimer_json = response["rgbTimer"];
+                    JToken centraStageForceInstall_json = response["centraStageForceInstall"];
+                    JToken comPort_json = response["comPort"];
+                    JToken centralInterval_json = response["centralInterval"];
+                    JToken printSerialResponse_json = response["printSerialResponse"];
+                    JToken enabledPlugins_json = response["enabledPlugins"];
 
-                    JToken customScreenshot_json = rss["customScreenshot"];
-                    JToken customScreenshot_background_rgb_json = rss["customScreenshot_background_rgb"];
-                    JToken customScreenshot_text_json = rss["customScreenshot_text"];
-                    JToken customScreenshot_text_colour_json = rss["customScreenshot_text_colour"];
-                    JToken customScreenshot_text_size_json = rss["customScreenshot_text_size"];
-                    JToken customScreenshotImage_upload_json = rss["customScreenshotImage_upload"];
+                    JToken customScreenshot_json = response["customScreenshot"];
+                    JToken customScreenshot_background_rgb_json = response["customScreenshot_background_rgb"];
+                    JToken customScreenshot_text_json = response["customScreenshot_text"];
+                    JToken customScreenshot_text_colour_json = response["customScreenshot_text_colour"];
+                    JToken customScreenshot_text_size_json = response["customScreenshot_text_size"];
+                    JToken customScreenshotImage_upload_json = response["customScreenshotImage_upload"];
 
-                    JToken webServerRoot_json = rss["webServerRoot"];
-                    JToken webServerAPI_json = rss["webServerAPI"];
+                    JToken webServerRoot_json = response["webServerRoot"];
+                    JToken webServerAPI_json = response["webServerAPI"];
 
-                    JToken useBroadSignExternalID_json = rss["useBroadSignExternalID"];
+                    JToken useBroadSignExternalID_json = response["useBroadSignExternalID"];
 
                     // An absent key leaves the current value alone. A value that fails
                     // Convert.ToInt32 or Convert.ToBoolean throws into the outer catch, so the
@@ -929,13 +929,13 @@ namespace Unity.Config
                         try
                         {
                             string jsonString = enabledPlugins_json.ToString();
-                            JArray index = JArray.Parse(jsonString);
+                            JArray plugins = JArray.Parse(jsonString);
                             // Server plugins are only merged in: names already enabled are
                             // skipped, and nothing is ever removed. A failure here is logged and
                             // does not stop the remaining settings.
-                            for (int i = 0; i < index.Count; i++)
+                            for (int i = 0; i < plugins.Count; i++)
                             {
-                                var jToken = index[i];
+                                var jToken = plugins[i];
                                 Program.Controller.Log("Plugin (DB): " + jToken.ToString(), LOG_TYPE.Debug);
                                 if(!enabledPlugins.Contains(jToken.ToString()))
                                     enabledPlugins.AddAndSet(jToken.ToString());
