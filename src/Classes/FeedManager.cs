@@ -137,8 +137,7 @@ namespace Unity.Classes
                 Program.Controller.Log("Forcing Feeds to Download ...", LOG_TYPE.DEBUG);
                 // Download and parse the feed list
                 string raw_response = downloadFeedList();
-                int count = parseDownloadedFeedList(raw_response, out error);
-                return count;
+                return parseDownloadedFeedList(raw_response, out error);
             }
             catch (Exception e)
             {

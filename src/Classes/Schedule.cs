@@ -71,15 +71,15 @@ namespace Unity.Classes
         {
             get
             {
-                string dateTimeStr;
+                string lastRunsJson;
                 JObject lastRuns;
                 string run;
                 DateTime retVal;
 
                 try
                 {
-                    dateTimeStr = Config.Settings.scheduleLastRuns;
-                    lastRuns = JObject.Parse(dateTimeStr);
+                    lastRunsJson = Config.Settings.scheduleLastRuns;
+                    lastRuns = JObject.Parse(lastRunsJson);
                     run = (string)lastRuns[this.Id.ToString()];
                     retVal = DateTime.Parse(run);
                 }

@@ -107,7 +107,7 @@ namespace Unity.Classes
             ProcessWriteFiles();
             // Switches the timer to one-shot so the next check starts a full minute after this one
             // finishes.
-            _timer.Change(60000, -1);
+            _timer.Change(60000, Timeout.Infinite);
         }
 
         /// <summary>
@@ -145,20 +145,20 @@ namespace Unity.Classes
                                 var column = row[j];
                                 if (j > 0)
                                 {
-                                    var column2 = column.Split('.');
+                                    var statusParts = column.Split('.');
 
-                                    if (!column2[0].Equals(""))
+                                    if (!statusParts[0].Equals(""))
                                     {
                                         statusBreakdown = true;
-                                        for (var k = 0; k < column2.Length; k++)
+                                        for (var k = 0; k < statusParts.Length; k++)
                                         {
                                             if (k == 0)
                                             {
-                                                status = (column2[k] == "1") ? true : false;
+                                                status = (statusParts[k] == "1") ? true : false;
                                             }
                                             else if (k == 1)
                                             {
-                                                var column3 = column2[k].ToString().Split(':');
+                                                var timeParts = statusParts[k].ToString().Split(':');
                                             }
                                         }
                                     }
@@ -339,8 +339,7 @@ namespace Unity.Classes
                 // TimeSpan(24,0,0), which is one day, so the window still runs from 23:00 to
                 // midnight.
                 var endHour = Settings.uptimeInterval + 1;
-                var beween = TimeBetween(DateTime.Now, new TimeSpan(startHour, 0, 0), new TimeSpan(endHour, 0, 0));
-                if (beween)
+                if (TimeBetween(DateTime.Now, new TimeSpan(startHour, 0, 0), new TimeSpan(endHour, 0, 0)))
                 {
                     if (!_uploadStatus)
                     {
@@ -466,8 +465,7 @@ namespace Unity.Classes
                 }
                 else
                 {
-                    var result = "Unit: " + Program.Controller.Unit.unitId + ", Uptime upload error";
-                    Program.Controller.Log(result, LOG_TYPE.ERROR);
+                    Program.Controller.Log("Unit: " + Program.Controller.Unit.unitId + ", Uptime upload error", LOG_TYPE.ERROR);
                 }
             }
             catch (Exception ex)
@@ -525,8 +523,7 @@ namespace Unity.Classes
         /// </summary>
         private static string ReadLogFile()
         {
-            var fileContents = File.ReadAllText(LogtimeFile);
-            return fileContents;
+            return File.ReadAllText(LogtimeFile);
         }
 
         /// <summary>
@@ -580,12 +577,12 @@ namespace Unity.Classes
         {
             string line;
             string ToWrite = "";
-            string formattedLogEntry1 = DateTime.Now.ToString("yyyy") + "/" + DateTime.Now.Date.ToString("MM") + "/" + DateTime.Now.Date.ToString("dd");
+            string todayDate = DateTime.Now.ToString("yyyy") + "/" + DateTime.Now.Date.ToString("MM") + "/" + DateTime.Now.Date.ToString("dd");
             using (StreamReader file = new StreamReader(LogtimeFile))
             {
                 while ((line = file.ReadLine()) != null)
                 {
-                    if (line.Contains(formattedLogEntry1))
+                    if (line.Contains(todayDate))
                     {
                         ToWrite = line;
                     }

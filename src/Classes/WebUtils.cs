@@ -478,7 +478,7 @@ namespace Unity.Classes
                 // over the first one's: for component calls through DownloadCompleted, which also
                 // tells DownloadCallback's subscribers; otherwise in the UserState list.
 
-                String localPath = remotePath;
+                String remoteUrl = remotePath;
                 String downloadPath = "";
 
                 //if directory doesnt exist. create it: the folder models components downloads to by default
@@ -543,13 +543,13 @@ namespace Unity.Classes
                             // This call returns at once. Completion runs later in
                             // DownloadCompleted, which also disposes the client it receives as
                             // sender.
-                            client.DownloadFileAsync(new Uri(localPath), downloadPath, argsList); //argsList is what will be passed to the handler 
+                            client.DownloadFileAsync(new Uri(remoteUrl), downloadPath, argsList); //argsList is what will be passed to the handler 
                         }
                         else
                         {
                             client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadCompletedNoComp);
 
-                            client.DownloadFileAsync(new Uri(localPath), downloadPath, argsList2); //argsList2 is what will be passed to the handler 
+                            client.DownloadFileAsync(new Uri(remoteUrl), downloadPath, argsList2); //argsList2 is what will be passed to the handler 
                         }//if
                     }//using
                 }//if
