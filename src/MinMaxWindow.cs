@@ -9,7 +9,7 @@ namespace Unity
         /// Minimises the main window of every process with this name (no ".exe"), or restores it
         /// when it is already minimised, so two calls put it back as it was.
         /// </summary>
-        public static void CloseWindow(string processName)
+        public static void ToggleMinimized(string processName)
         {
             foreach (Process process in Process.GetProcessesByName(processName))
             {

@@ -99,9 +99,9 @@ namespace Unity.Commands {
                             }
                         }
 
-                        double secs = (rgbTimeout) * 1000;
+                        double intervalMs = (rgbTimeout) * 1000;
 
-                        _rgbTimer.Interval = secs;
+                        _rgbTimer.Interval = intervalMs;
 
                         _rgbTimer.Enabled = true;
                         _rgbTimer.Start();
@@ -114,7 +114,7 @@ namespace Unity.Commands {
                         {
                             _processName = args[0];
                             Program.Controller.Log("Process Minimised: " + _processName, LOG_TYPE.INFO);
-                            MinMaxWindow.CloseWindow(_processName);
+                            MinMaxWindow.ToggleMinimized(_processName);
                         }
 
                         success = true;
@@ -161,17 +161,17 @@ namespace Unity.Commands {
                 {
                     Program.Controller.Log("Process Maximised: " + _processName, LOG_TYPE.INFO);
 
-                    MinMaxWindow.CloseWindow(_processName);
+                    MinMaxWindow.ToggleMinimized(_processName);
                 }
             } catch (Exception e) {
                 Program.Controller.Log("Process closed, Exception: " + e.Message, LOG_TYPE.ERROR);
             }
         }
 
-        private void DisplayRGBWindow(object sender, EventArgs e) {
+        private void DisplayRGBWindow(object colours, EventArgs e) {
             try {
                 if (_rgbForm == null) {
-                    _rgbForm = new RGBForm(sender,RGBWindowClosedCallback);
+                    _rgbForm = new RGBForm(colours,RGBWindowClosedCallback);
 
                     _rgbForm.Show();
                 }

@@ -105,9 +105,9 @@ namespace Unity.Commands
                 List<RSFormat> rsMain = Program.Controller.SerialManager.GetComController().GetScreenBuilder().GetRSData();
                 string message = "", op = "";
 
-                // Despite the name, true means a command set was found through the server path.
+                // True means a command set was found through the server path.
                 // False means the cached file must be used.
-                bool useFallback = false;
+                bool commandsLoaded = false;
 
                 // If the DB Info has been downloaded successfully: a reply that is not JSON counts
                 // as none, and the cached file is used
@@ -131,7 +131,7 @@ namespace Unity.Commands
 
                         switch (status)
                         {
-                            // The serial line is disabled: useFallback stays false, so the cached
+                            // The serial line is disabled: commandsLoaded stays false, so the cached
                             // file is read.
                             case SerialManager.SerialStatus.DISABLED:
                                 break;
@@ -160,7 +160,7 @@ namespace Unity.Commands
 
                                 // Only this branch records "operation", so a multi-monitor read
                                 // can happen only with fresh server data.
-                                useFallback = true;
+                                commandsLoaded = true;
                                 break;
 
                             // The server data is ignored and the cached file is used, but
@@ -180,14 +180,14 @@ namespace Unity.Commands
                                     message = "F " + message;
                                 }
 
-                                useFallback = true;                               
+                                commandsLoaded = true;                               
                                 break;
                         }
                     }
                 }
 
                 // Fallback Mechanism - Use file as a fallback incase DB sends false!
-                if (!useFallback)
+                if (!commandsLoaded)
                 {
                     // As above, a cached message marked "Full" is tagged as complete.
                     Program.Controller.Log("Unable to load commands from DB. So trying to use local commands instead!", LOG_TYPE.WARNING);
