@@ -55,8 +55,8 @@ namespace Unity
                 {
                     EnableWatchdog();
                 }
-            } catch(Exception e01) {
-                LogMainThread.WriteToFile("Unable to start up Unity Watchdog. Main method. Exception: " + e01.Message);
+            } catch(Exception e) {
+                LogMainThread.WriteToFile("Unable to start up Unity Watchdog. Main method. Exception: " + e.Message);
             }
 
             // add exception handlers

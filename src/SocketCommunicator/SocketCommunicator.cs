@@ -42,12 +42,12 @@ namespace Unity.SocketCommunicator {
                 ^ (response != null ? response.GetHashCode() : 0);
         }
 
-        public static bool operator ==(SocketResult point1, SocketResult point2) {
-            return point1.Equals(point2);
+        public static bool operator ==(SocketResult left, SocketResult right) {
+            return left.Equals(right);
         }
 
-        public static bool operator !=(SocketResult point1, SocketResult point2) {
-            return !point1.Equals(point2);
+        public static bool operator !=(SocketResult left, SocketResult right) {
+            return !left.Equals(right);
         }
     }
 
@@ -324,7 +324,7 @@ namespace Unity.SocketCommunicator {
                             }
                             // Reaching the end byte with no bytes read before it counts as "No
                             // message received".
-                            if (value == 3) {
+                            if (value == Message.END_BYTE) {
                                 end = true;
                                 break;
                             }
@@ -346,8 +346,7 @@ namespace Unity.SocketCommunicator {
                             if (!end) {
                                 throw new Exception();
                             }
-                            byte[] barray = bytes.ToArray();
-                            Message msg = Message.FromBytes(barray);
+                            Message msg = Message.FromBytes(bytes.ToArray());
                             if (msg == null) {
                                 throw new Exception();
                             }

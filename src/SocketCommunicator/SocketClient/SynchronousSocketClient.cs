@@ -48,10 +48,10 @@ namespace Unity.SocketCommunicator.SocketClient
                         var msgResult = sender.Send(packet);
                         Program.Controller.Log("Bytes Sent: " + msgResult);
                         // Only one Receive is made; the reply is whatever arrives first, and
-                        // buffer holds its byte count, not the data.
-                        var buffer = sender.Receive(bytes);
-                        Program.Controller.Log("Bytes Received: " + buffer);
-                        var result = Encoding.ASCII.GetString(bytes, 0, buffer);
+                        // bytesReceived holds its byte count, not the data.
+                        var bytesReceived = sender.Receive(bytes);
+                        Program.Controller.Log("Bytes Received: " + bytesReceived);
+                        var result = Encoding.ASCII.GetString(bytes, 0, bytesReceived);
                         Program.Controller.Log("Response: " + result);
                         // Release the socket.
                         sender.Shutdown(SocketShutdown.Both);
