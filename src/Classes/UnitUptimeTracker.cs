@@ -64,8 +64,8 @@ namespace Unity.Classes
             {
                 Directory.CreateDirectory(SubDirectory);
                 // Due time 0 runs the first check at once, and only once. Each run then calls
-                // Change(60000, -1), which makes the timer fire once, 60 seconds after that run ends,
-                // so a slow run never overlaps the next one.
+                // Change(60000, Timeout.Infinite), which makes the timer fire once, 60 seconds
+                // after that run ends, so a slow run never overlaps the next one.
                 _timer = new Timer(update, null, 0, Timeout.Infinite);
             }
             catch (Exception ex)
